@@ -1,4 +1,3 @@
-using MiscUtil;
 using Steamworks;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using CI.EaseUI;
 using UnityEngine;
 
 namespace Assets
