@@ -1,7 +1,6 @@
 using Assets;
 using CI.WSANative.Advertising;
 using CI.WSANative.Facebook;
-using CI.WSANative.Store;
 using EaseTools;
 using Facebook.Unity;
 using System;
@@ -513,6 +512,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
         yield return new WaitForSeconds(0.5f);
 
         EventSystem.current.SetSelectedGameObject(startMenu.transform.Find("Window/Start").gameObject);
+        ShowNewsWindow();
     }
         
     private void ShowStartmenu(bool animateXRacerImage = true)

@@ -91,7 +91,7 @@ public class MessageBox : MonoBehaviour {
 	/// while IsActive is set, further calls return without showing anything and their actions are
 	/// never called.
 	/// </summary>
-	public static void Show(string title, string text, MessageBoxButtons messageBoxButtons, Action actionButton1, Action actionButton2)
+	public static void Show(string title, string text, MessageBoxButtons messageBoxButtons, Action actionButton1, Action actionButton2 = null)
 	{
 		if (IsActive) {
 			// Message box already exists

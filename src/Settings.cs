@@ -84,7 +84,7 @@ public class Settings : MonoBehaviour
         screenRes.Name = "SCREENRES";
         screenRes.Title = LanguageManager.Instance.GetTextValue(@"ScreenResolution");
         screenRes.Items = new List<SettingsItemListItem>();
-        foreach (Resolution r in GameSettings.Resolutions)
+        foreach (Assets.Resolution r in GameSettings.Resolutions)
         {
             var text = string.Format("{0} x {1}", r.Width, r.Height);
             screenRes.Items.Add(new SettingsItemListItem { Title = text });

@@ -626,6 +626,7 @@ public class UpdateCarManager : MonoBehaviour
             {
                 GameObject.Find("FancySceneFader").GetComponent<FancySceneFader>().LoadScene("MainMenu");
             };
+            messageBoxGo.GetComponent<MessageBox>().Button2 = () => { };
         }
         else
         {
@@ -783,22 +784,22 @@ public class UpdateCarManager : MonoBehaviour
 
             if (upCount > 0)
             {
-                showAchievement.Show(AchievementType.Upgrade1Time, isExternalAccess: false);
+                showAchievement.Show(AchievementType.Upgrade1Time, force: false);
             }
 
             if (upCount > 5)
             {
-                showAchievement.Show(AchievementType.Upgrade5Times, isExternalAccess: false);
+                showAchievement.Show(AchievementType.Upgrade5Times, force: false);
             }
 
             if (upCount > 10)
             {
-                showAchievement.Show(AchievementType.Upgrade10Times, isExternalAccess: false);
+                showAchievement.Show(AchievementType.Upgrade10Times, force: false);
             }
 
             if (upCount > 50)
             {
-                showAchievement.Show(AchievementType.Upgrade50Times, isExternalAccess: false);
+                showAchievement.Show(AchievementType.Upgrade50Times, force: false);
             }
 
             bool allCarsUpgradedCompletly = true;
@@ -821,7 +822,7 @@ public class UpdateCarManager : MonoBehaviour
                     car.CurrentMethaneLevel == car.MethaneUpdateCount - 1 ||
                     car.CurrentNitroLevel == car.NitroUpdateCount - 1)
                 {
-                    showAchievement.Show(AchievementType.UpgradeAComponentComplete, isExternalAccess: false);
+                    showAchievement.Show(AchievementType.UpgradeAComponentComplete, force: false);
                 }
 
                 if (car.CurrentFuelLevel == car.FuelUpdateCount - 1 &&
@@ -830,7 +831,7 @@ public class UpdateCarManager : MonoBehaviour
                     car.CurrentMethaneLevel == car.MethaneUpdateCount - 1 &&
                     car.CurrentNitroLevel == car.NitroUpdateCount - 1)
                 {
-                    showAchievement.Show(AchievementType.UpgradeAllComponentsOfACar, isExternalAccess: false);
+                    showAchievement.Show(AchievementType.UpgradeAllComponentsOfACar, force: false);
                 }
 
             }

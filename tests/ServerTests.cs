@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using Assets;
 using GameServer;
 using UnityEngine;
@@ -12,39 +10,12 @@ using Xunit;
 /// The game's own network code on the stand-in player loop against the stand-in server, started on a free loopback
 /// port with GAME_SERVER pointing at it.
 /// </summary>
-public class ServerTests : IDisposable
+public class ServerTests : GameFixture
 {
-    private const string SteamId = "76561190000000042";
-    private readonly string oldServer = Environment.GetEnvironmentVariable("GAME_SERVER");
-    private readonly string oldSteamId = Environment.GetEnvironmentVariable("STEAM_ID");
-    private readonly Server server = new Server(FreePort());
-
-    public ServerTests()
-    {
-        TestSetup.NewProcessState();
-        // The cars and the wheel items are static model state that a profile load fills; start them as a new process has them.
-        foreach (Car car in Car.AvailableCars)
-        {
-            car.IsLocked = true;
-            car.CurrentKWLevel = car.CurrentFuelLevel = car.CurrentGripLevel = car.CurrentNitroLevel = car.CurrentMethaneLevel = 0;
-        }
-        WheelOfFortune.Items = new WheelOfFortuneItem[18];
-        server.Start();
-        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
-        Environment.SetEnvironmentVariable("STEAM_ID", SteamId);
-    }
-
-    public void Dispose()
-    {
-        server.Stop();
-        Environment.SetEnvironmentVariable("GAME_SERVER", oldServer);
-        Environment.SetEnvironmentVariable("STEAM_ID", oldSteamId);
-    }
-
     [Fact]
     public void ProfileLoadFillsMoneyPlayerLevelsCarsPricesWheelAchievementsRewardsAndNews()
     {
-        ServerUser user = server.State.CreateUser("Racer", SteamId, "DEU");
+        ServerUser user = NewUser("Racer");
         user.Coins = 12345;
         user.Diamonds = 67;
         user.LastOnlineDay = DateTime.Today.AddDays(-1);
@@ -122,7 +93,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void MoneyRefreshReadsTheServersCurrentCoinsAndDiamonds()
     {
-        ServerUser user = server.State.CreateUser("Banker", SteamId, string.Empty);
+        ServerUser user = NewUser("Banker");
         GameSettings.Instance.PlayerId = user.Id;
         GameSettings.Instance.PlayerGuid = user.Guid;
         user.Coins = 4321;
@@ -137,7 +108,7 @@ public class ServerTests : IDisposable
     [Fact]
     public void AnUnreachableServerLeavesTheProfileUnloaded()
     {
-        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + FreePort());
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
 
         Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
 
@@ -151,14 +122,5 @@ public class ServerTests : IDisposable
         Assert.NotNull(money);
         Assert.Equal(price.P, money.Value);
         Assert.Equal(currencies[price.W], money.Currency);
-    }
-
-    private static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
     }
 }

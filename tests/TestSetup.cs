@@ -27,5 +27,12 @@ internal static class TestSetup
         typeof(GameStatus).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(PlayerPrefs).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Level.Init();
+        foreach (Car car in Car.AvailableCars)
+        {
+            car.IsLocked = true;
+            car.CurrentKWLevel = car.CurrentFuelLevel = car.CurrentGripLevel = car.CurrentNitroLevel = car.CurrentMethaneLevel = 0;
+        }
+        WheelOfFortune.Items = new WheelOfFortuneItem[18];
+        MessageBox.IsActive = false;
     }
 }

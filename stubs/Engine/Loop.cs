@@ -466,7 +466,7 @@ namespace UnityEngine
 
         internal static GameObject NewPlaceholder(string name, Transform parent)
         {
-            var go = new GameObject(name) { isPlaceholder = true };
+            var go = new GameObject(name) { isPlaceholder = true, tag = name == "Main Camera" ? "MainCamera" : "Untagged" };
             if (parent != null)
             {
                 go.isPrefab = false;
@@ -569,6 +569,8 @@ namespace UnityEngine
             copy.transform.localPosition = t.localPosition;
             copy.transform.localRotation = t.localRotation;
             copy.transform.localScale = t.localScale;
+            if (t is RectTransform rect)
+                ((RectTransform)copy.transform).CopyRectFrom(rect);
             foreach (Component c in source.components.Skip(1).Where(c => !c.destroyed))
             {
                 var cc = (Component)CloneMembers(c);
@@ -621,6 +623,7 @@ namespace UnityEngine
         /// <summary>One frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, destruction.</summary>
         internal static void Frame(float unscaledDelta)
         {
+            Input.BeginFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = unscaledDelta;
             Time.deltaTime = Math.Min(unscaledDelta, Time.maximumDeltaTime) * Time.timeScale;
@@ -639,6 +642,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 float frameDelta = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                Physics.Step(Time.fixedDeltaTime);
                 Send("FixedUpdate");
                 Coroutines.Resume(Coroutines.Phase.Fixed);
                 Time.deltaTime = frameDelta;
@@ -649,6 +653,7 @@ namespace UnityEngine
             Send("LateUpdate");
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             RunDestroyQueue();
+            UnityEngine.SceneManagement.SceneManager.RunPendingLoad();
         }
 
         private static IEnumerable<MonoBehaviour> Live()
@@ -716,5 +721,28 @@ namespace UnityEngine
         }
 
         private class CoroutineHost : MonoBehaviour { }
+
+        /// <summary>Down and held for the next frame, up the frame after.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.pendingDown.Add(key);
+            Input.pendingUp.Add(key);
+        }
+
+        public static void HoldKey(KeyCode key) { Input.pendingDown.Add(key); }
+
+        public static void ReleaseKey(KeyCode key) { Input.pendingUp.Add(key); }
+
+        /// <summary>Adds a script to the named object as dragging it into the scene does: its empty inspector fields get placeholders.</summary>
+        public static Component AddScript(string objectName, Type script)
+        {
+            GameObject go = GameObject.Find(objectName);
+            if (go == null)
+                return null;
+            Component component = go.AddComponentInternal(script);
+            World.FillInspectorFields(component);
+            World.Added(component);
+            return component;
+        }
     }
 }

@@ -9,7 +9,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
+    public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
@@ -441,6 +441,8 @@ namespace UnityEngine
             localScaleValue = other.localScaleValue;
             parentValue = other.parentValue;
             children.AddRange(other.children);
+            foreach (Transform child in children)
+                child.parentValue = this;
             if (parentValue != null)
                 parentValue.children[parentValue.children.IndexOf(other)] = this;
         }

@@ -402,3 +402,15 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public enum CursorLockMode { None, Locked, Confined }
+
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+
+        public static CursorLockMode lockState { get; set; }
+    }
+}

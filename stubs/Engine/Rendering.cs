@@ -293,6 +293,8 @@ namespace UnityEngine
 
         public void Apply() { }
 
+        public void Apply(bool updateMipmaps) { }
+
         public byte[] EncodeToPNG() { return new byte[0]; }
 
         public byte[] EncodeToJPG() { return new byte[0]; }

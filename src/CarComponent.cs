@@ -1,0 +1,11 @@
+/// <summary>
+/// The five upgradable parts of a car.
+/// </summary>
+public enum CarComponent
+{
+    Motor,
+    Fuel,
+    Grip,
+    Methane,
+    Nitro
+}

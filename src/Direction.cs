@@ -1,0 +1,8 @@
+/// <summary>
+/// The axis a moving platform travels along.
+/// </summary>
+public enum Direction
+{
+    X,
+    Y
+}
