@@ -442,12 +442,15 @@ public class Settings : MonoBehaviour
         var musicVolume = settings.First(x => x.Name == @"MUSICVOLUME");
         GameSettings.Instance.MusicVolume = musicVolume.Value;
 
-        // Only changes to these rows are sent to the server. PushNotifications is taken from
-        // whichever row fired the change, which here is the metric-units row.
+        // Only changes to these rows are sent to the server. PushNotifications follows only its
+        // own row.
         if (settingsItemData.Name == "PUSHNOTIFICATIONS" || settingsItemData.Name == "USEMETRICSYSTEM")
         {
             GameSettings.Instance.UseMetricSystem = useMetricSystem.SelectedIndex == 0 ? false : true;
-            GameSettings.Instance.PushNotifications = settingsItemData.SelectedIndex == 0 ? false : true;
+            if (settingsItemData.Name == "PUSHNOTIFICATIONS")
+            {
+                GameSettings.Instance.PushNotifications = settingsItemData.SelectedIndex == 0 ? false : true;
+            }
 
             StartCoroutine(UpdatePlayerPrefs());
         }

@@ -22,6 +22,8 @@ public abstract class GameFixture : IDisposable
     protected GameFixture()
     {
         TestSetup.NewProcessState();
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.Save();
         server.Start();
         Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
         Environment.SetEnvironmentVariable("STEAM_ID", SteamId);
@@ -79,7 +81,7 @@ public abstract class GameFixture : IDisposable
 
     protected static string TextOf(string path)
     {
-        return Existing(path).GetComponents<UnityEngine.UI.Text>().Single().text;
+        return Existing(path).GetComponents<UnityEngine.UI.Text>().SingleOrDefault()?.text;
     }
 
     private static int FreePort()

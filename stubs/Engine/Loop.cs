@@ -483,10 +483,7 @@ namespace UnityEngine
                 return found;
             if (!go.isPlaceholder || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface)
                 return null;
-            Component component = go.AddComponentInternal(type);
-            FillInspectorFields(component);
-            Added(component);
-            return component;
+            return go.AddComponent(type, true);
         }
 
         /// <summary>Null inspector fields of engine object types get placeholders, as a scene's references would.</summary>
@@ -739,10 +736,7 @@ namespace UnityEngine
             GameObject go = GameObject.Find(objectName);
             if (go == null)
                 return null;
-            Component component = go.AddComponentInternal(script);
-            World.FillInspectorFields(component);
-            World.Added(component);
-            return component;
+            return go.AddComponent(script, true);
         }
     }
 }

@@ -163,7 +163,10 @@ namespace UnityEngine
 
         public bool CompareTag(string tagName) { return tag == tagName; }
 
-        public Component AddComponent(Type type)
+        public Component AddComponent(Type type) { return AddComponent(type, false); }
+
+        /// <summary>With its required components; as a scene's script, its empty inspector fields get placeholders.</summary>
+        internal Component AddComponent(Type type, bool asInScene)
         {
             Component component = AddComponentInternal(type);
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -171,6 +174,8 @@ namespace UnityEngine
                 if (GetComponent(required.m_Type0) == null)
                     AddComponent(required.m_Type0);
             }
+            if (asInScene)
+                World.FillInspectorFields(component);
             World.Added(component);
             return component;
         }

@@ -103,13 +103,15 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0)
         {
-            return Prefs.TryGetValue(key, out JsonNode v) && v.GetValueKind() == JsonValueKind.Number ? (int)v.GetValue<double>() : defaultValue;
+            return Prefs.TryGetValue(key, out JsonNode v) && v.GetValueKind() == JsonValueKind.Number ? (int)Number(v) : defaultValue;
         }
 
         public static float GetFloat(string key, float defaultValue = 0f)
         {
-            return Prefs.TryGetValue(key, out JsonNode v) && v.GetValueKind() == JsonValueKind.Number ? (float)v.GetValue<double>() : defaultValue;
+            return Prefs.TryGetValue(key, out JsonNode v) && v.GetValueKind() == JsonValueKind.Number ? (float)Number(v) : defaultValue;
         }
+
+        private static double Number(JsonNode v) { return double.Parse(v.ToJsonString(), CultureInfo.InvariantCulture); }
 
         public static string GetString(string key, string defaultValue = "")
         {

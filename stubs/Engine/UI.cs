@@ -122,6 +122,13 @@ namespace UnityEngine.EventSystems
                 SetSelectedGameObject(firstSelectedGameObject);
         }
 
+        /// <summary>As the standalone input module: Return submits the selected object.</summary>
+        private void Update()
+        {
+            if (selected != null && selected.activeInHierarchy && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+                Send<ISubmitHandler>(selected, h => h.OnSubmit(new BaseEventData(this)));
+        }
+
         public void SetSelectedGameObject(GameObject selectedObject) { SetSelectedGameObject(selectedObject, new BaseEventData(this)); }
 
         public void SetSelectedGameObject(GameObject selectedObject, BaseEventData pointer)
