@@ -18,6 +18,9 @@ public class EditableTerrainGenerator : MonoBehaviour
     public Camera mainCamera;
     public float offset;
 
+    // The engine makes a component (AddComponent, a scene) through a constructor without arguments.
+    public EditableTerrainGenerator() { }
+
     public EditableTerrainGenerator(TerrainData terrainData, SplineData splineData, PrefabPoolData prefabsData, Camera camera, float offset)
     {
         this.terrainData = terrainData;
@@ -143,6 +146,7 @@ public class EditableTerrainGenerator : MonoBehaviour
                     float offset = this.prefabPoolData.prefabsData[i].clonesData[j].offset;  
 
                     Clone clone = new Clone(terrainData, chunkPool, prefab.prefabToClone, position, rotation, offset);
+                    clone.gameObject.transform.localScale = this.prefabPoolData.prefabsData[i].clonesData[j].scale;
                     prefab.clones.Add(clone);
                 }
                 this.prefabPool.prefabs.Add(prefab);

@@ -19,6 +19,9 @@ public class EndlessTerrainGenerator : MonoBehaviour
     public Camera mainCamera;
     public float offset = 0;
     
+    // The engine makes a component (AddComponent, a scene) through a constructor without arguments.
+    public EndlessTerrainGenerator() { }
+
     /// <summary>
     /// Runs Load at once, so the data and camera passed here are used before Start is called.
     /// </summary>
