@@ -14,7 +14,7 @@ using CI.WSANative.Advertising;
 
 public partial class GameController : MonoBehaviour
 {
-    private void AddTextToCar(string text, int coins, TextObjectItemType textObjectItemType)
+    private void AddTextToCar(string text, int coins, TextObjectItemType textObjectItemType = TextObjectItemType.Unknown)
     {
         var newObject = false;
         TextObjectItem item = null;
@@ -176,6 +176,7 @@ public partial class GameController : MonoBehaviour
         {
             var sidewaysFriction = wheelCollider.forwardFriction;
             sidewaysFriction.stiffness = grip;
+            wheelCollider.forwardFriction = sidewaysFriction;
         }
     }
 
@@ -526,7 +527,7 @@ public partial class GameController : MonoBehaviour
         WSANativeInterstitialVideoAd.Completed = null;
 
         // The borrowed car's upgrade levels were overwritten for the run and are put back here.
-        if (fixedCarInitialized)
+        if (useFixedCarParameters)
         {
             Assets.Car.AvailableCars[fixedCarIndex].CurrentKWLevel = savedCarKW;
             Assets.Car.AvailableCars[fixedCarIndex].CurrentFuelLevel = savedCarFuel;

@@ -6,7 +6,9 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using UnityStandardAssets.Vehicles.Car;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using UnityEngine.Profiling;
 using UnityEngine.Rendering;
 
@@ -201,11 +203,105 @@ public partial class GameController : MonoBehaviour
 
     private ShadowQuality SavedShadowQuality;                   // For toggle turning on and off shadows when car is in the air
 
-    private Vector3 levelSegmentDimensions;                     // This holds the level segment dimensions
+    private float levelSegmentDimensions;                       // This holds the level segment dimensions
 
     private bool gameOverUserAchievementSummaryPosted;
 
     private GameObject replayText;
+
+    private GameObject pauseWindow;
+    private GameObject settingsWindow;
+    private GameObject carTexts;                                    // Parent of the texts that rise above the car
+    private GameObject damageSmoke;
+    private GameObject damageSmokeInstance;
+    private GameObject firstLevelSegmentGameObject;                 // Terrain piece of index -1, reused at index 3
+    private GameObject RotatePointBack;                             // Back and front points of the car, for the flip angle
+    private GameObject RotatePointFront;
+    private ParticleSystem NitroParticles;
+    private AudioSource NitroAudioSource;
+    private AudioClip AudioClipRecordPersonal;
+    private AudioClip AudioClipRecordDaily;
+    private AudioClip AudioClipRecordMonthly;
+    private AudioClip AudioClipRecordWorld;
+
+    private GameObject wheelOfFortuneResource;
+    private GameObject wheelOfFortuneWinCoinsResource;
+    private GameObject wheelOfFortuneBonusLevelResource;
+    private GameObject wheelOfFortuneTryAgainResource;
+    private GameObject wheelOfFortune2xResource;
+    private GameObject wheelOfFortuneWinResource;
+    private GameObject wheelOfFortuneInstanceContainer;
+    private GameObject wheelOfFortuneInstance;
+    private GameObject wheelBonusLevelSound;
+    private GameObject wheelWonSound;
+    private int wheelOfFortuneTargetPosition;                       // The slot the server turned the wheel to
+    private int currentwheelOfFortunePosition;
+    private bool canTurnWheel;
+
+    private List<GhostCar> ghostCars = new List<GhostCar>();
+    private MultiPlayerGameResult multiPlayerGameResult;
+    private StartGame serverGameInstance;                           // This game as the server registered it, with the high scores
+    private GameEndResult gameEndResult;
+    private byte[] gameResultScreenshot;
+    private List<TextObjectItem> textObjectList = new List<TextObjectItem>();
+
+    private int currentPlayerRecord;
+    private int speedometerType;
+    private int flipIndex;
+    private int backflipIndex;
+    private int maximumJumpHeight;
+    private int numberOfStarsReached;
+    private int stageTextDownForLevel;
+
+    private float CarPosition;                                      // The car's x position
+    private float distance;                                         // The distance driven since the start
+    private float lastPositionOnGround;
+    private float lastTimeOnGroundYPosition;
+
+    private bool gameStarted;
+    private bool startGameError;
+    private bool ignition;                                          // Methane requested, fired at the next physics step
+    private bool lastNitro;
+    private bool onGround;
+    private bool lastOnGround;
+    private bool gasPressed;
+    private bool nitroPressed;
+    private bool lastNitroPressed;
+    private bool isGasPedalPressed;
+    private bool isBrakePedalPressed;
+    private bool isNitroButtonPressed;
+    private bool isMethaneButtonPressed;
+    private bool rearWheelsOnNormalGround;
+    private bool carMovementWarningVisible;
+    private bool emptyFuelVisible;
+    private bool lastMineExploded;
+    private bool newRecordCurrentlyShown;
+    private bool newPersonalRecordPanelShown;
+    private bool newDailyRecordPanelShown;
+    private bool newMonthlyRecordPanelShown;
+    private bool newWorldRecordPanelShown;
+    private bool goal1Reached;
+    private bool goal2Reached;
+    private bool goal3Reached;
+    private bool airplaneShown;
+    private bool touchControlsHidden;
+    private bool gameOverStarted;
+    private bool currentlyTurningLightsOnOff;
+    private bool lastIsInDarkArea;
+    private bool pauseActive;
+    private bool isNavigating;
+
+    private DateTime startTime;
+    private DateTime lastTimeUpdated;
+    private DateTime lastCarMovementWarningBlink;
+    private DateTime lastTimeMethaneActivated;
+    private DateTime nitroPressedTime;
+    private DateTime lastPositionCheck;
+    private DateTime lastEmptyFuelWarningBlink;
+    private DateTime stageTextShown;
+    private string lastPositionToday;
+    private string lastPositionMonth;
+    private string lastPositionTotal;
 
     // Use this for initialization
     void Start()
@@ -916,5 +1012,129 @@ public partial class GameController : MonoBehaviour
 
             GameObject.Find("MainGameControlsCanvas").SetActive(false);
         }
+    }
+
+    /// <summary>
+    /// Every frame once the race has started: keeps the car's state that the checks read
+    /// (position, distance, speed, ground contact, play time, recorded path), updates the meters,
+    /// then runs the checks. After game over only the game-over check runs.
+    /// </summary>
+    void Update()
+    {
+        if (!gameStarted)
+        {
+            return;
+        }
+
+        if (GameStatus.Instance.IsGameOver)
+        {
+            CheckGameOver();
+            return;
+        }
+
+        // Methane fires once a press; held down it fires again when the pressed image turns back.
+        if ((Input.GetButtonDown("Methane") || methaneButton.IsPressed) && !isMethaneButtonPressed)
+        {
+            MethaneButtonPressed();
+        }
+
+        CarPosition = Car.transform.position.x;
+        // The car starts 5 units ahead of the start position.
+        distance = Math.Max(0, CarPosition - carStartPosition.x - 5);
+        GameStatus.Instance.MaxDistance = Math.Max(GameStatus.Instance.MaxDistance, (int)distance);
+        GameStatus.Instance.CurrentSpeed = m_Car != null ? m_Car.CurrentSpeed : CarRigidbody.velocity.magnitude * 3.6f;
+        GameStatus.Instance.PlayTimeInSeconds = (int)(DateTime.Now - startTime).TotalSeconds;
+
+        onGround = wheelColliders.Any(wheel => wheel != null && wheel.isGrounded);
+        rearWheelsOnNormalGround = wheelColliders[1] != null && wheelColliders[1].isGrounded && wheelColliders[3] != null && wheelColliders[3].isGrounded;
+        if (onGround)
+        {
+            lastTimeOnGroundYPosition = Car.transform.position.y;
+        }
+
+        // A multiplayer run records the car's path ten times a second for the other player's ghost.
+        List<CarPosition> positions = GameStatus.Instance.CurrentCarPositions;
+        int timeInMS = (int)(DateTime.Now - startTime).TotalMilliseconds;
+        if (positions != null && (positions.Count == 0 || timeInMS - positions[positions.Count - 1].TimeInMS >= 100))
+        {
+            positions.Add(new CarPosition { TimeInMS = timeInMS, Position = Car.transform.position, Rotation = Car.transform.eulerAngles.z });
+        }
+
+        UpdateMeters();
+
+        CheckGameHelp();
+        CheckJump();
+        CheckFlip();
+        CheckBackFlip();
+        ShowAirplane((int)(Car.transform.position.y - lastTimeOnGroundYPosition));
+        CheckGenerateLevelSegment();
+        CheckMine();
+        CheckCave();
+        CheckStage();
+        CheckLevelProgress();
+        UpdateLevelPosition();
+        CheckRecord();
+        UpdateTextObjects();
+        UpdateTimeInBonusLevel();
+        EmptyFuelWarning();
+        CheckCarMoving();
+        CheckGameOver();
+    }
+
+    /// <summary>
+    /// Driving runs at the physics rate, as the fuel and nitro it uses are counted per step.
+    /// </summary>
+    void FixedUpdate()
+    {
+        if (!GameStatus.Instance.IsGameOver)
+        {
+            CarInteraction();
+        }
+    }
+
+    /// <summary>
+    /// Distance, points, speed, fuel, nitro and methane as the dashboard shows them. The needles
+    /// turn from 135 degrees (empty) to -135 degrees (full scale).
+    /// </summary>
+    private void UpdateMeters()
+    {
+        if (GameSettings.Instance.UseMetricSystem)
+        {
+            distanceText.text = string.Format("{0:N0} m", (int)distance);
+        }
+        else
+        {
+            distanceText.text = string.Format("{0:N0} ft", (int)(distance * 3.28f));
+        }
+
+        moneyText.text = GameStatus.Instance.TotalPoints.ToString("N0");
+
+        float fullScale = new[] { 200f, 280f, 360f }[speedometerType];
+        speedometerNeedle.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CurrentSpeed / fullScale));
+        speedometerNeedleMax.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CarParameter.MaxSpeed / fullScale));
+        fuelmeterNeedle.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CurrentFuel / GameStatus.Instance.CarParameter.MaxFuel));
+        nitroMeter.fillAmount = GameStatus.Instance.CurrentNitro / GameStatus.Instance.CarParameter.MaxNitro;
+        methaneMeter.fillAmount = GameStatus.Instance.CurrentMethane / GameStatus.Instance.CarParameter.MaxMethane;
+        speedometerCarAir.SetActive(!onGround);
+    }
+
+    /// <summary>
+    /// Switches the car's lights and the lights symbol on the speedometer.
+    /// </summary>
+    private void ActivateLights(bool activate)
+    {
+        Lights.SetActive(activate);
+        speedometerLightsOn.SetActive(activate);
+    }
+
+    /// <summary>
+    /// The rear wheels throw mud only while the gas is pressed on the ground, so it starts off.
+    /// </summary>
+    private void SetWheelMud()
+    {
+        ParticleSystem.EmissionModule emissionModuleLeft = mudLeft.emission;
+        emissionModuleLeft.enabled = false;
+        ParticleSystem.EmissionModule emissionModuleRight = mudRight.emission;
+        emissionModuleRight.enabled = false;
     }
 }

@@ -504,8 +504,12 @@ namespace UnityEngine
 
         private static object Placeholder(Type type, string name, Transform owner)
         {
-            if (type.IsArray && typeof(Object).IsAssignableFrom(type.GetElementType()))
+            // As the engine's serialization does: arrays, lists and [Serializable] classes are never null.
+            if (type.IsArray)
                 return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)
+                || !typeof(Object).IsAssignableFrom(type) && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+                return Activator.CreateInstance(type);
             if (type == typeof(GameObject))
                 return NewPlaceholder(name, owner);
             if (typeof(Component).IsAssignableFrom(type))

@@ -138,7 +138,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        A = 97, D = 100, S = 115, W = 119,
+        A = 97, D = 100, M = 109, N = 110, S = 115, W = 119,
         KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         RightShift = 303, LeftShift = 304,
         Mouse0 = 323, Mouse1 = 324, Joystick1Button0 = 350, Joystick1Button1 = 351
@@ -154,7 +154,7 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
     }
 
-    /// <summary>Keys that the host presses, holds and releases; axes follow the arrow keys.</summary>
+    /// <summary>Keys that the host presses, holds and releases; axes follow the arrow keys; the buttons Nitro (N, right shift) and Methane (M).</summary>
     public static class Input
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
@@ -240,7 +240,9 @@ namespace UnityEngine
             switch (buttonName)
             {
                 case "Nitro":
-                    return new[] { KeyCode.LeftShift, KeyCode.RightShift };
+                    return new[] { KeyCode.N, KeyCode.RightShift };
+                case "Methane":
+                    return new[] { KeyCode.M };
                 case "Submit":
                     return new[] { KeyCode.Return, KeyCode.KeypadEnter };
                 case "Cancel":
