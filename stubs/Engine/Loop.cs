@@ -444,11 +444,42 @@ namespace UnityEngine
                 if (t != null && t.gameObject.activeInHierarchy)
                     return t.gameObject;
             }
-            if (matches.Count > 0)
+            if (matches.Count > 0 || CallerMakesItFromAPrefab(name))
                 return null;
             // Nothing of that name: the scene would have held it, so an empty placeholder stands in.
             GameObject root = NewPlaceholder(parts[0], null);
             return parts.Length == 1 ? root : PlaceholderChild(root.transform, parts[1]).gameObject;
+        }
+
+        /// <summary>
+        /// A script that looks a name up and itself makes that object from the prefab of that name
+        /// (Resources.Load of the same literal) finds nothing: the scene did not hold it.
+        /// </summary>
+        private static bool CallerMakesItFromAPrefab(string name)
+        {
+            MethodBase caller = new StackTrace().GetFrames().Select(f => f.GetMethod())
+                .FirstOrDefault(m => m != null && m.DeclaringType != null && m.DeclaringType.Assembly != typeof(World).Assembly);
+            byte[] il = caller?.GetMethodBody()?.GetILAsByteArray();
+            if (il == null)
+                return false;
+            for (int i = 0; i + 10 <= il.Length; i++)
+            {
+                // ldstr <name> directly followed by call Resources.Load...
+                if (il[i] != 0x72 || il[i + 5] != 0x28)
+                    continue;
+                try
+                {
+                    if (caller.Module.ResolveString(BitConverter.ToInt32(il, i + 1)) != name)
+                        continue;
+                    MethodBase called = caller.Module.ResolveMethod(BitConverter.ToInt32(il, i + 6), caller.DeclaringType.GetGenericArguments(), null);
+                    if (called.DeclaringType == typeof(Resources) && called.Name == "Load")
+                        return true;
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+            return false;
         }
 
         internal static Transform PlaceholderChild(Transform parent, string path)

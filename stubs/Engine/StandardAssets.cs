@@ -62,6 +62,14 @@ namespace UnityStandardAssets.Vehicles.Car
             }
         }
 
+        /// <summary>The track's height is where the car stands when it starts; it does not fall below it.</summary>
+        private void Start()
+        {
+            Rigidbody body = Body;
+            if (body != null && !body.floor.HasValue)
+                body.floor = body.position.y;
+        }
+
         public void SetFullTorqueOverAllWheels(float torque) { m_FullTorqueOverAllWheels = torque; }
 
         public void SetTopSpeed(int topSpeed) { m_Topspeed = topSpeed; }
