@@ -135,6 +135,8 @@ public class UpdateCarManager : MonoBehaviour
         EventSystem.current.SetSelectedGameObject(buttonStart);
 
         showAchievement = GameObject.Find("AchievementCanvas").GetComponent<ShowAchievement>();
+
+        StartCoroutine(LoadUserSettings());
     }
 
     void SelectCar(int carIndex)
@@ -636,9 +638,9 @@ public class UpdateCarManager : MonoBehaviour
 
     public void ColorValueChanged(float value)
     {
-        Car.ChangeCarColor(currentCar, value);
         GameStatus.Instance.CarColorChanged = true;
         GameStatus.Instance.CarColor = value;
+        Car.ChangeCarColor(currentCar, value);
     }
 
     public void UnlockCar()
@@ -778,7 +780,6 @@ public class UpdateCarManager : MonoBehaviour
                 }
             }
 
-            // The thresholds are strict, so Upgrade5Times needs 6 total upgrades, not 5.
             // Achievements below the current count are shown again on every purchase.
             int upCount = GetTotalUpgradeCount();
 
@@ -787,17 +788,17 @@ public class UpdateCarManager : MonoBehaviour
                 showAchievement.Show(AchievementType.Upgrade1Time, force: false);
             }
 
-            if (upCount > 5)
+            if (upCount >= 5)
             {
                 showAchievement.Show(AchievementType.Upgrade5Times, force: false);
             }
 
-            if (upCount > 10)
+            if (upCount >= 10)
             {
                 showAchievement.Show(AchievementType.Upgrade10Times, force: false);
             }
 
-            if (upCount > 50)
+            if (upCount >= 50)
             {
                 showAchievement.Show(AchievementType.Upgrade50Times, force: false);
             }
