@@ -1,5 +1,4 @@
 using Assets;
-using Assets.UI;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -1061,6 +1061,7 @@ public partial class GameController : MonoBehaviour
         }
 
         UpdateMeters();
+        MoveGhostCars();
 
         CheckGameHelp();
         CheckJump();
@@ -1136,5 +1137,46 @@ public partial class GameController : MonoBehaviour
         emissionModuleLeft.enabled = false;
         ParticleSystem.EmissionModule emissionModuleRight = mudRight.emission;
         emissionModuleRight.enabled = false;
+    }
+
+    /// <summary>
+    /// The ghost cars drive their recorded runs at the time since the start, their names above
+    /// them. The labels at the screen's edges tell how far the opponent is ahead or behind the car
+    /// that the camera follows.
+    /// </summary>
+    private void MoveGhostCars()
+    {
+        int timeInMS = (int)(DateTime.Now - startTime).TotalMilliseconds;
+        foreach (GhostCar ghost in ghostCars.Where(g => g.Positions.Count > 0))
+        {
+            while (ghost.CurrentPositionIndex < ghost.Positions.Count - 1 && ghost.Positions[ghost.CurrentPositionIndex + 1].TimeInMS <= timeInMS)
+            {
+                ghost.CurrentPositionIndex++;
+            }
+
+            CarPosition target = ghost.Positions[ghost.CurrentPositionIndex];
+            Vector3 velocity = ghost.CurrentVelocity;
+            Vector3 targetPosition = new Vector3(target.Position.x, target.Position.y, ghost.Car.transform.position.z);
+            ghost.Car.transform.position = Vector3.SmoothDamp(ghost.Car.transform.position, targetPosition, ref velocity, 0.1f);
+            ghost.CurrentVelocity = velocity;
+            Vector3 euler = ghost.Car.transform.eulerAngles;
+            ghost.Car.transform.rotation = Quaternion.Euler(euler.x, euler.y, target.Rotation);
+            ghost.LastPosition = ghost.Car.transform.position;
+            ghost.Name.transform.position = ghost.Car.transform.position + new Vector3(0, 3f, 0);
+        }
+
+        if (multiplayerNameFront == null || ghostCars.Count == 0)
+        {
+            return;
+        }
+
+        bool replay = GameStatus.Instance.MultiPlayerGameReplayGameId != null;
+        Transform followed = replay ? ghostCars[currentMultiplayerFollow].Car.transform : Car.transform;
+        Transform opponent = replay ? ghostCars[ghostCars.Count - 1 - currentMultiplayerFollow].Car.transform : ghostCars[0].Car.transform;
+        float gap = opponent.position.x - followed.position.x;
+        multiplayerNameFront.SetActive(gap > 10);
+        multiplayerNameBack.SetActive(gap < -10);
+        multiplayerNameFrontOpponentDistance.text = string.Format("{0:N0} m", (int)Math.Abs(gap));
+        multiplayerNameBackOpponentDistance.text = multiplayerNameFrontOpponentDistance.text;
     }
 }

@@ -675,6 +675,8 @@ public class GameOver : MonoBehaviour {
 
     private void ShowInterstitialImageAd()
     {
+        // No image ad is ever ready, so the game goes on at once.
+        ContinueAfterImageAd();
     }
 
     private void ContinueAfterImageAd()

@@ -498,6 +498,8 @@ namespace UnityEngine
         internal static GameObject NewPlaceholder(string name, Transform parent)
         {
             var go = new GameObject(name) { isPlaceholder = true, tag = name == "Main Camera" ? "MainCamera" : "Untagged" };
+            // A RectTransform serves both: UI objects have one, and it is a Transform for the rest.
+            go.AddComponentInternal(typeof(RectTransform));
             if (parent != null)
             {
                 go.isPrefab = false;
