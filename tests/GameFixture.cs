@@ -42,6 +42,16 @@ public abstract class GameFixture : IDisposable
         return server.State.CreateUser(name, SteamId, "DEU");
     }
 
+    /// <summary>The start up to the main menu's start menu, with the news read.</summary>
+    protected static MainMenu OpenMainMenu()
+    {
+        LoadScene("SplashScreen", () => SceneManager.GetActiveScene().name == "MainMenu");
+        MainMenu menu = Existing("MainMenu").GetComponent<MainMenu>();
+        RunUntil(() => Active("StartMenu") && !Active("LoadUserInfoWindow"));
+        menu.OnNewsWindowOK();
+        return menu;
+    }
+
     /// <summary>Loads the scene and runs frames until the condition holds.</summary>
     protected static void LoadScene(string scene, Func<bool> until)
     {

@@ -21,10 +21,7 @@ public class MenuTests : GameFixture
     {
         user = NewUser("Racer");
         seed?.Invoke(user);
-        LoadScene("SplashScreen", () => SceneManager.GetActiveScene().name == "MainMenu");
-        menu = Existing("MainMenu").GetComponent<MainMenu>();
-        RunUntil(() => Active("StartMenu") && !Active("LoadUserInfoWindow"));
-        menu.OnNewsWindowOK();
+        menu = OpenMainMenu();
     }
 
     private static Transform Card(int index)

@@ -18,7 +18,7 @@ public class MultiplayerTests : GameFixture
     private ServerUser rival;
     private MainMenu menu;
 
-    private void StartMenu(bool levelThreeOpen = true, Action seed = null)
+    private void StartMenu(bool levelThreeOpen = true)
     {
         user = NewUser("Racer");
         rival = server.State.CreateUser("Rival", "76561190000000099", "FRA");
@@ -30,11 +30,7 @@ public class MultiplayerTests : GameFixture
                 player.UnlockLevel(3);
             }
         }
-        seed?.Invoke();
-        LoadScene("SplashScreen", () => SceneManager.GetActiveScene().name == "MainMenu");
-        menu = Existing("MainMenu").GetComponent<MainMenu>();
-        RunUntil(() => Active("StartMenu") && !Active("LoadUserInfoWindow"));
-        menu.OnNewsWindowOK();
+        menu = OpenMainMenu();
     }
 
     /// <summary>A run of player 1 as GameOver records it: 1 ms, 10 m, 20 m, ... to the right.</summary>
@@ -58,7 +54,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void TheMultiplayerMenuIsLockedUntilLevelThreeAndCountsOpenAndCompletedGames()
     {
-        StartMenu(false, () => { });
+        StartMenu(false);
         menu.OnClickMultiplayer();
         Assert.Equal("MultiplayerLockedText", TextOf("MessageBox(Clone)/Window/Description"));
         Existing("MessageBox(Clone)").GetComponent<MessageBox>().Button1Clicked();
@@ -79,7 +75,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void ANewGameAgainstAFriendSaysWhenOneIsRunningAndAFoundPlayerStartsTheRace()
     {
-        StartMenu(true, () => { });
+        StartMenu();
         user.Friends.Add(rival.Id);
         ServerUser other = server.State.CreateUser("Otto", "76561190000000098", "AUT");
         other.UnlockLevel(2);
@@ -111,7 +107,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void YesOnTheConfirmBoxDeletesAFriendAndReloadsTheList()
     {
-        StartMenu(true, () => { });
+        StartMenu();
         user.Friends.Add(rival.Id);
         menu.OnClickMultiplayer();
         menu.OnClickMultiplayerNewGame();
@@ -127,7 +123,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void AnOpenGameRacesTheFirstPlayersGhostAndTheResultShowsTheWinner()
     {
-        StartMenu(true, () => { });
+        StartMenu();
         var game = new MultiplayerGame { Player1Id = rival.Id, Player2Id = user.Id, LevelIndex = 1, Player1CarIndex = 14, Player1Points = 100, Player1Data = RecordedRun(), PriceDiamonds = 5 };
         server.State.MultiplayerGames.Add(game);
         Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
@@ -158,7 +154,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void ACompletedGameIsListedWithItsWinnerAndReplaysBothRuns()
     {
-        StartMenu(true, () => { });
+        StartMenu();
         server.State.MultiplayerGames.Add(new MultiplayerGame { Player1Id = user.Id, Player2Id = rival.Id, LevelIndex = 1, Player1CarIndex = 1, Player2CarIndex = 14, Player1Points = 50, Player2Points = 70, Player1Data = RecordedRun(), Player2Data = RecordedRun(), Completed = true, Player2Started = true });
 
         menu.OnClickMultiplayer();
@@ -178,7 +174,7 @@ public class MultiplayerTests : GameFixture
     [Fact]
     public void TheHallOfFameShowsThePodiumAndAChallengeStartsANewGame()
     {
-        StartMenu(true, () => { });
+        StartMenu();
         rival.EloPoints = 1500;
         rival.MultiplayerGamesPlayed = 3;
         menu.OnClickHallOfFame();
