@@ -203,6 +203,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
     public void Awake()
     {
+        InitIAP();
     }
 
     void CheckMultiplayerGames()
@@ -2755,6 +2756,13 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
 	public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
     {
+        if (p == PurchaseFailureReason.UserCancelled)
+        {
+            return;
+        }
+
+        messageBoxShown = true;
+        MessageBox.Show(LanguageManager.Instance.GetTextValue("Error"), LanguageManager.Instance.GetTextValue("ErrorIAP"), MessageBoxButtons.OK, () => { messageBoxShown = false; });
     }
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
@@ -2791,6 +2799,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
                 {
                     iapItemBase.SpecialOfferPrice = product.metadata.localizedPriceString;
                     iapItemBase.SpecialOfferPriceValue = product.metadata.localizedPrice;
+                    iapItemBase.IdSpecial = product.definition.id;
                 }
             }
         }

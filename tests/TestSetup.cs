@@ -34,5 +34,7 @@ internal static class TestSetup
         }
         WheelOfFortune.Items = new WheelOfFortuneItem[18];
         MessageBox.IsActive = false;
+        typeof(MainMenu).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ((System.Collections.IList)typeof(PlayerLoopRunner).Assembly.GetType("UnityEngine.World").GetField("NextFrame", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for Cinemachine (the camera package): a virtual camera follows its target at the transposer's offset,
-// and the brain on the real camera takes the position of the live virtual camera.
+// and the brain on the real camera takes the position of the live virtual camera. Timeline shots and the vector
+// helpers of Cinemachine.Utility.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Playables;
 
 namespace Cinemachine
 {
@@ -14,6 +16,8 @@ namespace Cinemachine
         public virtual Transform LookAt { get; set; }
 
         public int Priority { get { return m_Priority; } set { m_Priority = value; } }
+
+        public string Name { get { return name; } }
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
@@ -57,6 +61,43 @@ namespace Cinemachine
                 transform.position = live.transform.position;
                 transform.rotation = live.transform.rotation;
             }
+        }
+    }
+}
+
+namespace Cinemachine
+{
+    /// <summary>A Timeline clip asset: the virtual camera that is live while the clip plays.</summary>
+    public sealed class CinemachineShot : PlayableAsset
+    {
+        public ExposedReference<CinemachineVirtualCameraBase> VirtualCamera;
+    }
+
+    /// <summary>The Cinemachine track's mixer: blends the shots' virtual cameras (nothing is blended here).</summary>
+    public sealed class CinemachineMixer : PlayableBehaviour { }
+}
+
+namespace Cinemachine.Utility
+{
+    public static class UnityVectorExtensions
+    {
+        public const float Epsilon = 0.0001f;
+
+        /// <summary>The vector less its part along the plane's (unit) normal.</summary>
+        public static Vector3 ProjectOntoPlane(this Vector3 vector, Vector3 planeNormal)
+        {
+            return vector - Vector3.Dot(vector, planeNormal) * planeNormal;
+        }
+
+        public static bool AlmostZero(this Vector3 v)
+        {
+            return v.sqrMagnitude < Epsilon * Epsilon;
+        }
+
+        /// <summary>The angle from one vector to the other, in degrees, signed by the turn about the reference normal.</summary>
+        public static float SignedAngle(this Vector3 from, Vector3 to, Vector3 refNormal)
+        {
+            return Vector3.SignedAngle(from, to, refNormal);
         }
     }
 }

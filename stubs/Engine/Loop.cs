@@ -324,6 +324,9 @@ namespace UnityEngine
         internal static float LevelLoadTime;
         private static readonly List<(Object obj, float due)> destroyQueue = new List<(Object, float)>();
 
+        /// <summary>Answers of outside services (the store) that come on the next frame, before Update.</summary>
+        internal static readonly List<Action> NextFrame = new List<Action>();
+
         internal static void Register(GameObject go) { Objects.Add(go); }
 
         internal static IEnumerable<MonoBehaviour> Behaviours(GameObject root)
@@ -681,10 +684,18 @@ namespace UnityEngine
                 Coroutines.Resume(Coroutines.Phase.Fixed);
                 Time.deltaTime = frameDelta;
             }
+            List<Action> answers = NextFrame.ToList();
+            NextFrame.Clear();
+            foreach (Action answer in answers)
+            {
+                try { answer(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             Send("Update");
             Invokes.Run();
             Coroutines.Resume(Coroutines.Phase.Update);
             Send("LateUpdate");
+            Camera.RenderAll();
             Coroutines.Resume(Coroutines.Phase.EndOfFrame);
             RunDestroyQueue();
             UnityEngine.SceneManagement.SceneManager.RunPendingLoad();

@@ -1664,6 +1664,33 @@ namespace UnityEngine
 
         public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
 
+        /// <summary>0 r, 1 g, 2 b, 3 a.</summary>
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return r;
+                    case 1: return g;
+                    case 2: return b;
+                    case 3: return a;
+                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: r = value; break;
+                    case 1: g = value; break;
+                    case 2: b = value; break;
+                    case 3: a = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+        }
+
         public static Color operator +(Color x, Color y)
         {
             return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);

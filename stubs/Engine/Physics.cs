@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics (UnityEngine): Rigidbody integrates velocity and forces under gravity,
-// colliders have world bounds, trigger colliders send OnTriggerEnter/Stay/Exit; nothing else collides.
+// colliders have world bounds, trigger colliders send OnTriggerEnter/Stay/Exit, a character controller's move
+// reports the solid colliders it ends up touching; nothing else collides.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -226,11 +227,19 @@ namespace UnityEngine
         public bool isGrounded { get { return false; } }
         public Vector3 velocity { get; private set; }
 
-        // Nothing collides here: the move is made whole.
+        // Nothing stops the move here: it is made whole; the solid colliders it then touches get reported
+        // to the controller's scripts (OnControllerColliderHit).
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;
             velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
+            Bounds mine = WorldBounds();
+            foreach (Collider other in Physics.SceneColliders().Where(c => !c.isTrigger && c.gameObject != gameObject && c.WorldBounds().Intersects(mine)))
+            {
+                var hit = new ControllerColliderHit { controller = this, collider = other, moveDirection = motion.normalized, moveLength = motion.magnitude };
+                foreach (MonoBehaviour behaviour in gameObject.components.OfType<MonoBehaviour>().Where(b => !b.destroyed).ToList())
+                    Messages.Call(behaviour, "OnControllerColliderHit", hit);
+            }
             return CollisionFlags.None;
         }
 
@@ -437,7 +446,7 @@ namespace UnityEngine
 
         private static bool Live(Collider c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
 
-        private static List<Collider> SceneColliders()
+        internal static List<Collider> SceneColliders()
         {
             return World.Objects.Where(g => !g.destroyed && g.IsInScene && g.activeInHierarchy)
                 .SelectMany(g => g.components.OfType<Collider>()).Where(c => !c.destroyed && c.enabled).ToList();

@@ -383,6 +383,9 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
+        /// <summary>The old scene load by build index.</summary>
+        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
+
         public static bool runInBackground { get; set; }
 
         public static string persistentDataPath { get { return Path.GetTempPath(); } }

@@ -1,6 +1,9 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): the store's types. The store is billing: every purchase
-// answers as unpaid; only a test's own call (ApproveNextPurchaseForTest) makes one pay.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store's types and the store. Initialize answers on the next
+// frame with the builder's products, priced from the store's catalogue. The store is billing: every purchase
+// answers as unpaid (OnPurchaseFailed, PaymentDeclined); only a test's own call (ApproveNextPurchaseForTest) makes
+// the next one pay, and then ProcessPurchase gets the product with its transaction and receipt.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
@@ -106,9 +109,103 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
+        /// <summary>The store's catalogue: the price of each product id it sells, in euros.</summary>
+        private static readonly Dictionary<string, decimal> catalogue = new Dictionary<string, decimal>
+        {
+            { "coins1", 1.99m }, { "coins2", 2.99m }, { "coins3", 4.99m }, { "coins4", 9.99m }, { "coins5", 19.99m }, { "coins6", 49.99m },
+            { "coins1_special1", 0.99m }, { "coins2_special1", 1.49m }, { "coins3_special1", 2.49m },
+            { "coins4_special1", 4.99m }, { "coins5_special1", 9.99m }, { "coins6_special1", 24.99m },
+        };
+
+        private static int approvedPurchases;
+
+        /// <summary>Tests only: the next purchase is paid.</summary>
+        public static void ApproveNextPurchaseForTest() { approvedPurchases++; }
+
+        internal static bool TakeApproval()
+        {
+            if (approvedPurchases == 0)
+                return false;
+            approvedPurchases--;
+            return true;
+        }
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
+            var products = builder.products.Select(d => Priced(new Product { definition = d })).ToList();
+            World.NextFrame.Add(() =>
+            {
+                if (products.Any(p => p.availableToPurchase))
+                    listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider());
+                else
+                    listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+            });
+        }
+
+        private static Product Priced(Product product)
+        {
+            decimal price;
+            product.availableToPurchase = catalogue.TryGetValue(product.definition.storeSpecificId, out price);
+            if (product.availableToPurchase)
+            {
+                product.metadata = new ProductMetadata
+                {
+                    localizedPrice = price,
+                    localizedPriceString = price.ToString("0.00", CultureInfo.GetCultureInfo("de-DE")) + " \u20ac",
+                    isoCurrencyCode = "EUR",
+                };
+            }
+            return product;
+        }
+
+        private class ExtensionProvider : IExtensionProvider { }
+
+        private class StoreController : IStoreController
+        {
+            private readonly IStoreListener listener;
+
+            public StoreController(IStoreListener listener, ProductCollection products)
+            {
+                this.listener = listener;
+                this.products = products;
+            }
+
+            public ProductCollection products { get; private set; }
+
+            public void InitiatePurchase(string productId)
+            {
+                InitiatePurchase(products.WithID(productId) ?? new Product { definition = new ProductDefinition(productId, productId, ProductType.Consumable), availableToPurchase = false });
+            }
+
+            public void InitiatePurchase(Product product)
+            {
+                World.NextFrame.Add(() =>
+                {
+                    if (!product.availableToPurchase)
+                    {
+                        Debug.Log("Store: the product " + product.definition.id + " is not sold here");
+                        listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
+                    }
+                    else if (!TakeApproval())
+                    {
+                        Debug.Log("Store: the payment for " + product.definition.id + " was declined");
+                        listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    }
+                    else
+                    {
+                        product.transactionID = System.Guid.NewGuid().ToString("N");
+                        product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
+                        if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
+                            Debug.Log("Store: the purchase of " + product.definition.id + " is complete");
+                    }
+                });
+            }
+
+            /// <summary>The game confirms a pending purchase once it has delivered it.</summary>
+            public void ConfirmPendingPurchase(Product product)
+            {
+                Debug.Log("Store: the purchase of " + product.definition.id + " is complete");
+            }
         }
     }
 }

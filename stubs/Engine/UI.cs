@@ -993,12 +993,16 @@ namespace UnityEngine
         public Vector3 GetPoint(float distance) { return origin + directionValue * distance; }
     }
 
-    /// <summary>Renders nothing; the view maths (camera looking along its forward) is the engine's.</summary>
+    /// <summary>Draws nothing: each frame its image effects get blank pixels; the view maths (camera looking along its forward) is the engine's.</summary>
     public class Camera : Behaviour
     {
         private float? aspectValue;
 
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
+        /// <summary>The camera tagged MainCamera; with none, the scene's "Main Camera" (a placeholder where the scene would have held it).</summary>
+        public static Camera main
+        {
+            get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? World.Find("Main Camera")?.GetComponent<Camera>(); }
+        }
 
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
@@ -1025,6 +1029,34 @@ namespace UnityEngine
         public void ResetAspect() { aspectValue = null; }
 
         public void Render() { }
+
+        private static readonly Dictionary<Type, System.Reflection.MethodInfo> imageEffects = new Dictionary<Type, System.Reflection.MethodInfo>();
+
+        /// <summary>Each frame every enabled camera renders blank pixels and passes them through its image effects (OnRenderImage).</summary>
+        internal static void RenderAll()
+        {
+            foreach (Camera camera in FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled))
+            {
+                foreach (MonoBehaviour effect in camera.GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled))
+                {
+                    System.Reflection.MethodInfo method;
+                    if (!imageEffects.TryGetValue(effect.GetType(), out method))
+                    {
+                        for (Type t = effect.GetType(); t != null && method == null; t = t.BaseType)
+                            method = t.GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null);
+                        imageEffects[effect.GetType()] = method;
+                    }
+                    try
+                    {
+                        method?.Invoke(effect, new object[] { new RenderTexture(camera.pixelWidth, camera.pixelHeight, 24), camera.targetTexture });
+                    }
+                    catch (System.Reflection.TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
+                }
+            }
+        }
 
         private float HalfHeight(float distance) { return orthographic ? orthographicSize : distance * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
