@@ -1093,6 +1093,9 @@ public partial class GameController : MonoBehaviour
         }
     }
 
+    // The speedometer dials' full scale in km/h, by speedometer type (Speedometer200, 280, 360).
+    private static readonly float[] SpeedometerFullScale = { 200f, 280f, 360f };
+
     /// <summary>
     /// Distance, points, speed, fuel, nitro and methane as the dashboard shows them. The needles
     /// turn from 135 degrees (empty) to -135 degrees (full scale).
@@ -1110,7 +1113,7 @@ public partial class GameController : MonoBehaviour
 
         moneyText.text = GameStatus.Instance.TotalPoints.ToString("N0");
 
-        float fullScale = new[] { 200f, 280f, 360f }[speedometerType];
+        float fullScale = SpeedometerFullScale[speedometerType];
         speedometerNeedle.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CurrentSpeed / fullScale));
         speedometerNeedleMax.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CarParameter.MaxSpeed / fullScale));
         fuelmeterNeedle.transform.localRotation = Quaternion.Euler(0, 0, 135 - 270 * Mathf.Clamp01(GameStatus.Instance.CurrentFuel / GameStatus.Instance.CarParameter.MaxFuel));
