@@ -1017,18 +1017,14 @@ public partial class GameController : MonoBehaviour
     /// <summary>
     /// Every frame once the race has started: keeps the car's state that the checks read
     /// (position, distance, speed, ground contact, play time, recorded path), updates the meters,
-    /// then runs the checks. After game over only the game-over check runs.
+    /// then runs the checks. After game over nothing runs.
     /// </summary>
     void Update()
     {
-        if (!gameStarted)
+        // A run that the pause menu ends has been posted there; the checks below start the
+        // game-over sequence only for a run that ends by itself.
+        if (!gameStarted || GameStatus.Instance.IsGameOver)
         {
-            return;
-        }
-
-        if (GameStatus.Instance.IsGameOver)
-        {
-            CheckGameOver();
             return;
         }
 

@@ -22,7 +22,7 @@ public class PlayerScoreList : MonoBehaviour
 
     private IEnumerator LoadScores()
     {
-        WWW scoreData = new WWW(string.Format("https://game-api.example/xracer25d/api/Scores?UserId={0}&LevelIndex={1}&DateRange={2}&HashValue={3}",
+        WWW scoreData = new WWW(string.Format("https://game-api.example/api/Scores?UserId={0}&LevelIndex={1}&DateRange={2}&HashValue={3}",
             GameSettings.Instance.PlayerId,
             Level,
             DateRange,

@@ -101,8 +101,11 @@ public class RaceTests : GameFixture
         Assert.Equal(1, Time.timeScale);
         Assert.False(Active("PauseMenu"));
 
+        // The pause menu posts the run; the game-over sequence, which would post it again, never starts.
+        bool gameOverShown = false;
         race.GoToMainMenu();
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        RunUntil(() => (gameOverShown |= Active("GameOver(Clone)")) || SceneManager.GetActiveScene().name == "MainMenu");
+        Assert.False(gameOverShown);
         Assert.Single(server.State.Scores);
     }
 
