@@ -104,7 +104,7 @@ public static class Program
                 break;
             case "type":
                 string[] target = rest.Split(new[] { ' ' }, 2);
-                GameObject.Find(target[0]).GetComponent<InputField>().text = target.Length > 1 ? target[1] : string.Empty;
+                ActiveObject(target[0]).GetComponents<InputField>().First().text = target.Length > 1 ? target[1] : string.Empty;
                 break;
             case "add":
                 string[] parts = rest.Split(' ');
@@ -142,7 +142,7 @@ public static class Program
     private static void Call(string rest)
     {
         string[] parts = rest.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-        GameObject go = GameObject.Find(parts[0]);
+        GameObject go = ActiveObject(parts[0]);
         if (go == null)
         {
             Console.WriteLine("no active object " + parts[0]);
@@ -151,7 +151,7 @@ public static class Program
         int dot = parts[1].LastIndexOf('.');
         Type type = ScriptType(parts[1].Substring(0, dot));
         string methodName = parts[1].Substring(dot + 1);
-        Component script = go.GetComponent(type);
+        Component script = go.GetComponents(type).FirstOrDefault();
         string[] args = parts.Length > 2 ? parts[2].Split(' ') : new string[0];
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
@@ -163,6 +163,18 @@ public static class Program
         object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         method.Invoke(script, values);
         PlayerLoopRunner.RunFrame();
+    }
+
+    /// <summary>The active object of that name or path; unlike GameObject.Find it makes no placeholder.</summary>
+    private static GameObject ActiveObject(string path)
+    {
+        return SceneManager.GetActiveScene().GetRootGameObjects().SelectMany(g => g.GetComponentsInChildren<Transform>())
+            .FirstOrDefault(t => ("/" + PathOf(t)).EndsWith("/" + path))?.gameObject;
+    }
+
+    private static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
     /// <summary>The active objects, each with its text where it shows one.</summary>

@@ -92,9 +92,11 @@ public class MenuTests : GameFixture
         StartMenu(u => u.NotificationsDisabled = false);
         menu.ShowSettings();
         RunUntil(() => Existing("SettingsWindow").transform.childCount > 7);
+        PlayerLoopRunner.RunFrames(60);
         Transform[] rows = Existing("SettingsWindow").transform.Cast<Transform>().Where(t => t.name.EndsWith("(Clone)")).ToArray();
         Assert.Equal(new[] { "MusicVolume", "SoundVolume", "ScreenResolution", "Quality", "InverseControls", "ExtendedControls", "MetricSystem" },
             rows.Select(r => r.Find("Label").GetComponent<Text>().text));
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<Settings>());
         Assert.Equal("1920 x 1080", rows[2].Find("List/SelectedValue").GetComponent<Text>().text);
 
         rows[3].Find("List/NextEntry").GetComponent<Button>().onClick.Invoke();

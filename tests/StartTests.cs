@@ -37,6 +37,7 @@ public class StartTests : GameFixture
         mainMenu.OnClickOKDailyRewards();
         RunUntil(() => Active("NewsWindow"));
         Assert.True(Active("StartMenu"));
+        Assert.False(Active("StartMenu/InternalAdButton") || Active("StartMenu/RateButton"));
         Assert.Equal("1 / 2", TextOf("NewsWindow/Window/NewsCount"));
         Assert.Equal("Welcome back to the race!", Existing("NewsWindow").GetComponent<TextMeshProUGUI>().text);
 

@@ -492,7 +492,9 @@ namespace UnityEngine
             {
                 if (part.Length == 0)
                     continue;
-                Transform next = current.FindExisting(part);
+                // A name is one object: a root placeholder that an earlier lookup made moves under the parent.
+                Transform next = current.FindExisting(part) ?? Objects.FirstOrDefault(g => g.isPlaceholder && !g.destroyed && g.IsInScene && g.transform.parent == null && g.transform != current.root && g.name == part)?.transform;
+                next?.SetParent(current, false);
                 current = next ?? NewPlaceholder(part, current).transform;
             }
             return current;
@@ -548,6 +550,11 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             if (type == typeof(GameObject))
                 return NewPlaceholder(name, owner);
+            // A scene's reference to one of the game's scripts is an existing object, else nothing; a camera is the main camera.
+            if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(World).Assembly)
+                return Object.FindObjectOfType(type);
+            if (type == typeof(Camera))
+                return Camera.main;
             if (typeof(Component).IsAssignableFrom(type))
                 return type.IsAbstract ? null : NewPlaceholder(name, owner).GetComponent(type);
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
@@ -781,7 +788,9 @@ namespace UnityEngine
         /// <summary>Adds a script to the named object as dragging it into the scene does: its empty inspector fields get placeholders.</summary>
         public static Component AddScript(string objectName, Type script)
         {
-            GameObject go = GameObject.Find(objectName);
+            // A path makes the object under the existing first one, as dragging it into that object does.
+            string[] parts = objectName.Split(new[] { '/' }, 2);
+            GameObject go = parts.Length == 1 ? GameObject.Find(objectName) : GameObject.Find(parts[0])?.transform.Find(parts[1]).gameObject;
             if (go == null)
                 return null;
             return go.AddComponent(script, true);
