@@ -49,7 +49,7 @@ public static class Program
         GameServer.Server server = null;
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
         {
-            server = new GameServer.Server(GameServer.Server.PortFromSettings());
+            server = new GameServer.Server(GameServer.Server.PortFromSettings(), GameServer.ServerState.FromSettings());
             server.Start();
             Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
         }

@@ -143,7 +143,9 @@ public class MultiplayerTests : GameFixture
         RunUntil(() => SceneManager.GetActiveScene().name == "GameOver");
         RunUntil(() => Active("Buttons") && game.Completed);
         Assert.Equal(150, game.Player2Points);
-        RunUntil(() => Existing("ResultPanel/PanelPlayer2/Panel/EloPoints")?.GetComponents<TextMeshProUGUI>().FirstOrDefault()?.text.StartsWith("+") == true);
+        // Both start at 1000 Elo points: the winner gains 16, the loser loses them.
+        RunUntil(() => Existing("ResultPanel/PanelPlayer2/Panel/EloPoints")?.GetComponents<TextMeshProUGUI>().FirstOrDefault()?.text == "+16");
+        Assert.Equal("-16", Existing("ResultPanel/PanelPlayer1/Panel/EloPoints").GetComponent<TextMeshProUGUI>().text);
         Assert.Equal("150", Existing("ResultPanel/PanelPlayer2/Panel/Points").GetComponent<TextMeshProUGUI>().text);
         Assert.True(Active("TreasureChest"));
         int diamonds = GameSettings.Instance.MyMoney.Diamonds;

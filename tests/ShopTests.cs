@@ -20,6 +20,7 @@ public class ShopTests : GameFixture
         ServerUser user = NewUser("Buyer");
         user.Coins = 1000;
         user.Diamonds = 0;
+        server.State.SpecialOfferEnd = DateTime.Now.AddHours(1);
         var log = new List<string>();
         Action<string, LogType> listener = (text, type) => log.Add(text);
         Debug.LogWritten += listener;
@@ -33,8 +34,6 @@ public class ShopTests : GameFixture
             GameObject itemPrefab = Resources.Load<GameObject>("MainMenu/BuyCoinsListItem");
             for (int i = 0; i < 6; i++)
                 UnityEngine.Object.Instantiate(itemPrefab, list).name = i == 0 ? "BuyCoinsListItem" : "BuyCoinsListItem (" + i + ")";
-            GameSettings.Instance.SpecialOfferExists = true;
-            GameSettings.Instance.SpecialOfferEndDate = DateTime.Now.AddHours(1);
 
             menu.ShowIAPWindow();
             PlayerLoopRunner.RunFrame();
@@ -78,11 +77,10 @@ public class ShopTests : GameFixture
             Assert.Equal("BuySuccessFulTitle", TextOf("MessageBox(Clone)/Window/Title"));
             Existing("MessageBox(Clone)").GetComponent<MessageBox>().Button1Clicked();
 
-            // The offer ends: the list goes back to the normal prices.
-            GameSettings.Instance.SpecialOfferExists = true;
-            GameSettings.Instance.SpecialOfferEndDate = DateTime.Now.AddSeconds(-1);
-            PlayerLoopRunner.RunFrame();
-            Assert.False(Active("BuyCoinsWindow/Window/SpecialOfferTitle"));
+            // The server's offer ends a moment later: when it has run out the list goes back to the normal prices.
+            server.State.SpecialOfferEnd = DateTime.Now.AddSeconds(2);
+            Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
+            RunUntil(() => !Active("BuyCoinsWindow/Window/SpecialOfferTitle"));
             Assert.All(items, i => Assert.False(i.Find("Button/LabelPriceSpecial").gameObject.activeSelf));
             Assert.Equal("1,99 €", items[0].Find("Button/LabelPrice").GetComponent<Text>().text);
         }

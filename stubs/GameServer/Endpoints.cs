@@ -46,6 +46,7 @@ namespace GameServer
             int firstDay = rewardDay > 0 ? rewardDay : user.DaysOnlineInARow + 1;
             TimeSpan untilTomorrow = DateTime.Today.AddDays(1) - DateTime.Now;
             AwardListEntry award = State.WeeklyAward;
+            int offerSeconds = (int)((State.SpecialOfferEnd ?? DateTime.Now) - DateTime.Now).TotalSeconds;
             return ProfileCodec.Reply(Json(new UserInfo
             {
                 PlayerId = user.Id, PlayerGuid = user.Guid, FacebookId = user.FacebookId, PlayerName = user.Name, Country = user.Country,
@@ -64,6 +65,7 @@ namespace GameServer
                 MaximumMultiplayerGamesReached = State.OpenGamesStartedBy(user) >= ServerState.MaxOpenMultiplayerGames,
                 MultiplayerHighscorePos = State.EloPosition(user), MultiPlayerGamesPlayed = user.MultiplayerGamesPlayed, MultiPlayerGamesWon = user.MultiplayerGamesWon,
                 NotificationsDisabled = user.NotificationsDisabled, UseMetricSystem = user.UseMetricSystem,
+                SpecialOfferExists = offerSeconds > 0, SpecialOfferSecondsRemaining = Math.Max(offerSeconds, 0),
                 AwardEntry = new AwardListEntry
                 {
                     AwardType = award.AwardType, AwardEndTimeSeconds = (int)(ServerState.ThisWeek.AddDays(7) - DateTime.Now).TotalSeconds,
@@ -169,12 +171,12 @@ namespace GameServer
             return paid;
         }
 
-        /// <summary>A store purchase of one of the game's IAP packs: its coins, diamonds, magnet, no ads; once per transaction.</summary>
+        /// <summary>A store purchase of one of the game's IAP packs, paid (with the store's receipt): its coins, diamonds, magnet, no ads; once per transaction.</summary>
         private Reply UserPurchasesPost(Request r)
         {
             ServerUser user = User(r, "userid", "userid", "transactionId", "productid");
             IAPItem item = IAP.Items.FirstOrDefault(i => string.Equals(i.Id, r["productid"], StringComparison.OrdinalIgnoreCase) || string.Equals(i.IdSpecial, r["productid"], StringComparison.OrdinalIgnoreCase));
-            if (user == null || item == null || r["transactionId"].Length == 0)
+            if (user == null || item == null || r["transactionId"].Length == 0 || r["ReceiptToken"].Length == 0)
                 return "-1";
             if (user.Transactions.Add(r["transactionId"]))
             {
@@ -411,7 +413,7 @@ namespace GameServer
                 Player1Points = g.Player1Points ?? 0, Player2Points = g.Player2Points ?? 0, Player1CarIndex = g.Player1CarIndex, Player2CarIndex = g.Player2CarIndex,
                 Player1Data = details ? g.Player1Data : string.Empty, Player2Data = details ? g.Player2Data : string.Empty, LevelIndex = g.LevelIndex,
                 IsFriend = user.Friends.Contains(g.Player1Id == user.Id ? g.Player2Id : g.Player1Id), PriceDiamonds = g.PriceDiamonds,
-                EloPointsPlayer1 = player1?.EloPoints ?? 0, EloPointsPlayer2 = player2?.EloPoints ?? 0
+                EloPointsPlayer1 = g.Player1EloChange, EloPointsPlayer2 = g.Player2EloChange
             });
         }
 
@@ -495,6 +497,8 @@ namespace GameServer
                 winner.MultiplayerGamesWon++;
             }
             int change = (int)Math.Round(32 * (score1 - 1 / (1 + Math.Pow(10, (player2.EloPoints - player1.EloPoints) / 400d))));
+            g.Player1EloChange = change;
+            g.Player2EloChange = -change;
             player1.EloPoints += change;
             player2.EloPoints -= change;
             return Json(new MultiPlayerGameEndPlayer2Result

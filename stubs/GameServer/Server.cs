@@ -101,6 +101,7 @@ namespace GameServer
             lock (State)
             {
                 reply = path.IndexOf("/api/", StringComparison.OrdinalIgnoreCase) < 0 ? new Reply(404, string.Empty) : Dispatch(path.TrimEnd('/').Split('/').Last(), request.HttpMethod, r);
+                State.Save();
             }
             byte[] body = Encoding.UTF8.GetBytes(reply.Body);
             context.Response.StatusCode = reply.Status;

@@ -1,9 +1,12 @@
-// Stand-in for the game's server: its in-memory state (users with their levels, cars, achievements and friends,
-// the price table, daily rewards, messages of the day, the weekly challenge, scores, games, multiplayer games).
+// Stand-in for the game's server: its state, in memory or kept in a JSON file (users with their levels, cars,
+// achievements and friends, the price table, daily rewards, messages of the day, the weekly challenge, scores, games,
+// multiplayer games, the special offer).
 // The per-user records are the game's own JSON records (Assets.LevelInfo, CarInfo, AchievementsInfo, PricesInfo).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using Assets;
 
 namespace GameServer
@@ -94,6 +97,8 @@ namespace GameServer
         public int? Player1Points, Player2Points;
         public string Player1Data = string.Empty, Player2Data = string.Empty;
         public bool Player2Started, Completed;
+        /// <summary>Each player's Elo points won (or lost) in this game, once it is completed.</summary>
+        public int Player1EloChange, Player2EloChange;
         public DateTime Started = DateTime.Now, CompletedAt;
         /// <summary>Players who have seen the completed result; until then it is listed as new.</summary>
         public HashSet<int> SeenBy = new HashSet<int>();
@@ -120,8 +125,30 @@ namespace GameServer
         public List<Score> Scores = new List<Score>();
         public Dictionary<string, PlayedGame> Games = new Dictionary<string, PlayedGame>();
         public List<MultiplayerGame> MultiplayerGames = new List<MultiplayerGame>();
+        /// <summary>The end of the running special offer (the shop's special prices); null when none runs.</summary>
+        public DateTime? SpecialOfferEnd;
         internal readonly Random Random = new Random();
-        private int nextUserId = 1;
+        private static readonly JsonSerializerOptions JsonFileOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+        private string file;
+
+        /// <summary>The state kept in the JSON file that the setting GAME_SERVER_STATE names, loaded where the file exists;
+        /// unset, a new state in memory only.</summary>
+        public static ServerState FromSettings()
+        {
+            string file = Environment.GetEnvironmentVariable("GAME_SERVER_STATE");
+            ServerState state = string.IsNullOrEmpty(file) || !File.Exists(file) ? new ServerState() : JsonSerializer.Deserialize<ServerState>(File.ReadAllText(file), JsonFileOptions);
+            state.file = string.IsNullOrEmpty(file) ? null : file;
+            return state;
+        }
+
+        /// <summary>Writes the state to its file, if it has one.</summary>
+        internal void Save()
+        {
+            if (file != null)
+            {
+                File.WriteAllText(file, JsonSerializer.Serialize(this, JsonFileOptions));
+            }
+        }
 
         /// <summary>A new user: start money, level 1 and car 1 open; a taken name gets a number.</summary>
         public ServerUser CreateUser(string name, string steamId, string country)
@@ -132,7 +159,7 @@ namespace GameServer
             {
                 unique = name + k;
             }
-            var user = new ServerUser { Id = nextUserId++, Name = unique, SteamId = steamId, Country = country ?? string.Empty, Coins = StartCoins, Diamonds = StartDiamonds };
+            var user = new ServerUser { Id = Users.Select(u => u.Id).DefaultIfEmpty(0).Max() + 1, Name = unique, SteamId = steamId, Country = country ?? string.Empty, Coins = StartCoins, Diamonds = StartDiamonds };
             user.UnlockLevel(1);
             user.UnlockCar(1);
             Users.Add(user);
