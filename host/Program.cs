@@ -104,7 +104,11 @@ public static class Program
                 break;
             case "type":
                 string[] target = rest.Split(new[] { ' ' }, 2);
-                ActiveObject(target[0]).GetComponents<InputField>().First().text = target.Length > 1 ? target[1] : string.Empty;
+                GameObject field = ActiveObject(target[0]);
+                if (field == null)
+                    Console.WriteLine("no active object " + target[0]);
+                else
+                    field.GetComponent<InputField>().text = target.Length > 1 ? target[1] : string.Empty;
                 break;
             case "add":
                 string[] parts = rest.Split(' ');
