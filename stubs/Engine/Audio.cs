@@ -32,7 +32,5 @@ namespace UnityEngine
         public void Pause() { isPlaying = false; }
 
         public void UnPause() { isPlaying = clip != null; }
-
-        public static void PlayClipAtPoint(AudioClip audioClip, Vector3 position) { }
     }
 }

@@ -60,8 +60,6 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() { }
-
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             var result = new Result();
@@ -74,8 +72,6 @@ namespace Facebook.Unity
             }
             callback?.Invoke(result);
         }
-
-        public static void LogOut() { IsLoggedIn = false; }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {

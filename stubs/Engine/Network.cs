@@ -130,8 +130,6 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
 
-        public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace("+", " ")); }
-
         public void Dispose() { }
     }
 }
@@ -189,8 +187,6 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
 
         public DownloadHandler downloadHandler { get; set; }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, HttpMethod.Get, null); }
 
         public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, HttpMethod.Delete, null); }
 

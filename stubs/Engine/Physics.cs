@@ -363,8 +363,6 @@ namespace UnityEngine
     public static class Physics
     {
         private static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        private static readonly HashSet<(int, int)> ignoredPairs = new HashSet<(int, int)>();
-        private static readonly bool[,] ignoredLayers = new bool[32, 32];
         private static BoxCollider ground;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -390,49 +388,6 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1)
         {
             return SceneColliders().Where(c => InMask(c, layerMask) && Meets(c.WorldBounds(), position, radius)).ToArray();
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = -1) { return false; }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = -1) { return false; }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = -1)
-        {
-            hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-            if (collider1 == null || collider2 == null)
-                return;
-            (int, int) key = Key(collider1, collider2);
-            if (ignore)
-                ignoredPairs.Add(key);
-            else
-                ignoredPairs.Remove(key);
-        }
-
-        public static bool GetIgnoreCollision(Collider collider1, Collider collider2) { return ignoredPairs.Contains(Key(collider1, collider2)); }
-
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            ignoredLayers[layer1 & 31, layer2 & 31] = ignore;
-            ignoredLayers[layer2 & 31, layer1 & 31] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignoredLayers[layer1 & 31, layer2 & 31]; }
-
-        private static (int, int) Key(Collider a, Collider b)
-        {
-            int x = a.GetInstanceID(), y = b.GetInstanceID();
-            return x < y ? (x, y) : (y, x);
         }
 
         private static bool InMask(Collider c, int layerMask) { return ((1 << (c.gameObject.layer & 31)) & layerMask) != 0; }
@@ -497,8 +452,6 @@ namespace UnityEngine
                     if (a == b || other == attached[a] || !a.isTrigger && !b.isTrigger || a.gameObject == b.gameObject)
                         continue;
                     if (other != null && b.GetInstanceID() < a.GetInstanceID())
-                        continue;
-                    if (ignoredPairs.Contains(Key(a, b)) || ignoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31])
                         continue;
                     if (bounds[a].Intersects(bounds[b]))
                         now.Add((a, b));

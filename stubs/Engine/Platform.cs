@@ -35,29 +35,12 @@ namespace UnityEngine
 
         public static void Log(object message, Object context) { Write(message, LogType.Log); }
 
-        public static void LogFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Log); }
-
-        public static void LogWarning(object message) { Write(message, LogType.Warning); }
-
-        public static void LogWarning(object message, Object context) { Write(message, LogType.Warning); }
-
         public static void LogError(object message) { Write(message, LogType.Error); }
 
         public static void LogError(object message, Object context) { Write(message, LogType.Error); }
 
-        public static void LogErrorFormat(string format, params object[] args) { Write(string.Format(format, args), LogType.Error); }
-
         public static void LogException(Exception exception) { Write(exception, LogType.Exception); }
 
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", LogType.Assert); }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
     }
 
     public static class PlayerPrefs
@@ -117,10 +100,6 @@ namespace UnityEngine
         {
             return Prefs.TryGetValue(key, out JsonNode v) && v.GetValueKind() == JsonValueKind.String ? v.GetValue<string>() : defaultValue;
         }
-
-        public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { Prefs.Remove(key); }
 
         public static void DeleteAll() { Prefs.Clear(); }
 

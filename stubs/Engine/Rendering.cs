@@ -135,9 +135,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
     public class Texture : Object
@@ -262,8 +259,6 @@ namespace UnityEngine
         public Texture2D texture { get; set; }
 
         public Rect rect { get; set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
     }
 
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }

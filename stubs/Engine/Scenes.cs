@@ -126,13 +126,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var operation = new AsyncOperation();
-            operation.Complete();
-            return operation;
-        }
     }
 
     public enum KeyCode
@@ -159,7 +152,6 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> pendingUp = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
@@ -167,7 +159,6 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             down.Clear();
-            up.Clear();
             foreach (KeyCode key in releaseAfterFrame)
                 pendingUp.Add(key);
             releaseAfterFrame.Clear();
@@ -177,10 +168,7 @@ namespace UnityEngine
                     down.Add(key);
             }
             foreach (KeyCode key in pendingUp.Where(k => !pendingDown.Contains(k)))
-            {
-                if (held.Remove(key))
-                    up.Add(key);
-            }
+                held.Remove(key);
             foreach (KeyCode key in pendingDown.Where(k => pendingUp.Contains(k)))
                 releaseAfterFrame.Add(key);
             pendingDown.Clear();
@@ -190,8 +178,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         public static bool GetKey(string name) { return GetKey(Parse(name)); }
 
@@ -233,8 +219,6 @@ namespace UnityEngine
 
         public static bool GetButtonDown(string buttonName) { return ButtonKey(buttonName).Any(down.Contains); }
 
-        public static bool GetButtonUp(string buttonName) { return ButtonKey(buttonName).Any(up.Contains); }
-
         private static KeyCode[] ButtonKey(string buttonName)
         {
             switch (buttonName)
@@ -258,13 +242,9 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-
         public static int touchCount { get { return 0; } }
 
         public static Touch[] touches { get { return new Touch[0]; } }
-
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 
         public static bool mousePresent { get { return true; } }
 

@@ -13,15 +13,8 @@ namespace CI.WSANative.Advertising
 
     public static class WSANativeBannerAd
     {
-        private static readonly Dictionary<WSABannerAdType, bool> visible = new Dictionary<WSABannerAdType, bool>();
-
-        public static bool IsVisible(WSABannerAdType adType) { return false; }
-
-        /// <summary>Remembers what the game wants; with no ad service there is nothing to show.</summary>
-        public static void SetAdVisibility(WSABannerAdType adType, bool visible)
-        {
-            WSANativeBannerAd.visible[adType] = visible;
-        }
+        /// <summary>With no ad service there is nothing to show or hide.</summary>
+        public static void SetAdVisibility(WSABannerAdType adType, bool visible) { }
     }
 }
 
