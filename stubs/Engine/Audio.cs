@@ -12,7 +12,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         public bool isPlaying { get; private set; }
@@ -21,8 +20,6 @@ namespace UnityEngine
 
         public void Play(ulong delay) { Play(); }
 
-        public void PlayDelayed(float delay) { Play(); }
-
         public void PlayOneShot(AudioClip oneShot) { }
 
         public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
@@ -30,7 +27,5 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
 
         public void Pause() { isPlaying = false; }
-
-        public void UnPause() { isPlaying = clip != null; }
     }
 }

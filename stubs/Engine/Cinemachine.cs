@@ -106,8 +106,5 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
-        public static void BeginSample(string name) { }
-
-        public static void EndSample() { }
     }
 }

@@ -94,7 +94,6 @@ namespace UnityEngine
 
             public bool enabled { get { return ps.emissionEnabled; } set { ps.emissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return ps.rateOverTime; } set { ps.rateOverTime = value; } }
-            public float rateOverTimeMultiplier { get { return ps.rateOverTime.constant; } set { ps.rateOverTime = value; } }
             public MinMaxCurve rateOverDistance { get { return ps.rateOverDistance; } set { ps.rateOverDistance = value; } }
         }
 
@@ -108,7 +107,6 @@ namespace UnityEngine
             public ParticleSystemShapeType shapeType { get { return ps.shapeType; } set { ps.shapeType = value; } }
             public float radius { get { return ps.shapeRadius; } set { ps.shapeRadius = value; } }
             public float angle { get { return ps.shapeAngle; } set { ps.shapeAngle = value; } }
-            public float arc { get { return ps.shapeArc; } set { ps.shapeArc = value; } }
             public Vector3 position { get { return ps.shapePosition; } set { ps.shapePosition = value; } }
             public Vector3 rotation { get { return ps.shapeRotation; } set { ps.shapeRotation = value; } }
             public Vector3 scale { get { return ps.shapeScale; } set { ps.shapeScale = value; } }
@@ -134,7 +132,6 @@ namespace UnityEngine
         private ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
         private float shapeRadius = 1f;
         private float shapeAngle = 25f;
-        private float shapeArc = 360f;
         private Vector3 shapePosition;
         private Vector3 shapeRotation;
         private Vector3 shapeScale = Vector3.one;
@@ -150,8 +147,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return playing; } }
         public bool isPaused { get { return paused; } }
-        public bool isStopped { get { return !playing && !paused; } }
-        public bool isEmitting { get { return playing && emissionEnabled; } }
         public int particleCount { get; private set; }
         public float time { get; set; }
 
@@ -203,8 +198,6 @@ namespace UnityEngine
             foreach (ParticleSystem ps in Systems(withChildren))
                 ps.particleCount = 0;
         }
-
-        public void Emit(int count) { particleCount = Mathf.Min(maxParticles, particleCount + Mathf.Max(count, 0)); }
     }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Disc = 4 }
@@ -219,9 +212,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
     }
 
@@ -229,17 +220,12 @@ namespace UnityEngine
     {
         public float brightness { get; set; } = 1f;
         public Color color { get; set; } = Color.white;
-        public float fadeSpeed { get; set; } = 3f;
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f, 1f);
-        public static float ambientIntensity { get; set; } = 1f;
         public static Material skybox { get; set; } = new Material { name = "Default-Skybox" };
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
-        public static float fogDensity { get; set; } = 0.01f;
         public static Light sun { get; set; }
     }
 
@@ -256,8 +242,6 @@ namespace UnityEngine
         public float basemapDistance { get; set; } = 1000f;
         public float treeDistance { get; set; } = 5000f;
         public float treeBillboardDistance { get; set; } = 50f;
-
-        public static Terrain activeTerrain { get { return FindObjectOfType<Terrain>(); } }
     }
 
     public class LineRenderer : Renderer
@@ -265,26 +249,12 @@ namespace UnityEngine
         private List<Vector3> positions;
         private int positionsOwner;
 
-        public bool useWorldSpace { get; set; } = true;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
 
         private List<Vector3> Positions
         {
             get { return InstanceState.Own(this, ref positions, ref positionsOwner, p => new List<Vector3>(p)); }
-        }
-
-        public int positionCount
-        {
-            get { return Positions.Count; }
-            set
-            {
-                List<Vector3> list = Positions;
-                while (list.Count < value)
-                    list.Add(Vector3.zero);
-                if (list.Count > value)
-                    list.RemoveRange(Mathf.Max(value, 0), list.Count - Mathf.Max(value, 0));
-            }
         }
 
         public LineRenderer() { positions = new List<Vector3> { Vector3.zero, Vector3.forward }; positionsOwner = GetInstanceID(); }
@@ -294,8 +264,6 @@ namespace UnityEngine
             if (index >= 0 && index < Positions.Count)
                 Positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index) { return index >= 0 && index < Positions.Count ? Positions[index] : Vector3.zero; }
 
         public void SetWidth(float start, float end)
         {
@@ -312,8 +280,6 @@ public class Detonator : MonoBehaviour
     public bool explodeOnStart = true;
     public float duration = 3f;
     public float detail = 1f;
-    public float destroyTime = 7f;
-    private float lastExplosionTime = -1f;
 
     private void Start()
     {
@@ -321,9 +287,9 @@ public class Detonator : MonoBehaviour
             Explode();
     }
 
-    public void Explode() { lastExplosionTime = Time.time; }
+    public void Explode() { }
 
-    public void Reset() { lastExplosionTime = -1f; }
+    public void Reset() { }
 }
 
 public class BeamParam : MonoBehaviour
@@ -341,5 +307,4 @@ public class BeamLine : MonoBehaviour
     public float StartSize = 1f;
     public float AnimationSpd = 0.1f;
     public float MaxLength = 16f;
-    public bool bStop;
 }

@@ -14,13 +14,10 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; } = 0.02f;
         public static float unscaledDeltaTime { get; internal set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time - World.LevelLoadTime; } }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }

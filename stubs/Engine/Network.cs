@@ -124,8 +124,6 @@ namespace UnityEngine
 
         public string error { get { return Result?.error; } }
 
-        public Dictionary<string, string> responseHeaders { get { return Result?.headers ?? new Dictionary<string, string>(); } }
-
         public Texture2D texture { get { return new Texture2D(8, 8); } }
 
         public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
@@ -180,10 +178,6 @@ namespace UnityEngine.Networking
 
         public bool isDone { get; private set; }
 
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
-
         public Result result { get; private set; }
 
         public DownloadHandler downloadHandler { get; set; }
@@ -214,8 +208,6 @@ namespace UnityEngine.Networking
         }
 
         public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-
-        public void SetRequestHeader(string name, string value) { }
 
         public void Dispose() { }
     }

@@ -149,8 +149,6 @@ namespace UnityEngine
             get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
 
-        public bool isStatic { get; set; }
-
         public void SetActive(bool value)
         {
             if (activeSelfValue == value)
@@ -286,12 +284,6 @@ namespace UnityEngine
                 Messages.Call(behaviour, methodName, value);
         }
 
-        public void SendMessageUpwards(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                t.gameObject.SendMessage(methodName, null, options);
-        }
-
         public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (Transform t in transform.SelfAndDescendants().ToList())
@@ -377,8 +369,6 @@ namespace UnityEngine
     {
         internal bool awoken;
         internal bool started;
-
-        public bool useGUILayout { get; set; }
 
         public static void print(object message) { Debug.Log(message); }
 
@@ -495,24 +485,6 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToList())
-                child.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-            {
-                if (t == other)
-                    return true;
-            }
-            return false;
-        }
-
         /// <summary>A name, or a path of names separated by '/'; only among the children.</summary>
         public Transform Find(string n)
         {
@@ -533,8 +505,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public Transform FindChild(string n) { return Find(n); }
 
         public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; hasChanged = true; } }
 
@@ -653,11 +623,5 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-
-        public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-
-        public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
     }
 }

@@ -40,25 +40,15 @@ namespace UnityEngine
 
         public Vector3 velocity { get { return velocityValue; } set { velocityValue = value; sleeping = false; } }
 
-        public Vector3 angularVelocity { get { return angularVelocityValue; } set { angularVelocityValue = value; sleeping = false; } }
-
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         public void Sleep()
         {
             sleeping = true;
             velocityValue = angularVelocityValue = pendingVelocity = pendingAngular = Vector3.zero;
         }
-
-        public void WakeUp() { sleeping = false; }
-
-        public bool IsSleeping() { return sleeping; }
 
         private float Mass { get { return Mathf.Max(mass, 1e-7f); } }
 
@@ -93,8 +83,6 @@ namespace UnityEngine
         }
 
         public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddTorque(new Vector3(x, y, z), mode); }
-
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.rotation * torque, mode); }
 
         public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
         {
@@ -186,28 +174,9 @@ namespace UnityEngine
         internal override Bounds WorldBounds() { return Box(center, size); }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override Bounds WorldBounds() { return Ball(center, radius); }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-
-        internal override Bounds WorldBounds() { return Capsule(center, radius, height, direction); }
-    }
-
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
 
         internal override Bounds WorldBounds()
         {
@@ -222,8 +191,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float slopeLimit { get; set; } = 45f;
-        public float stepOffset { get; set; } = 0.3f;
         public bool isGrounded { get { return false; } }
         public Vector3 velocity { get; private set; }
 
@@ -268,97 +235,30 @@ namespace UnityEngine
         public float stiffness { get; set; }
     }
 
-    public struct JointSpring
-    {
-        public float spring;
-        public float damper;
-        public float targetPosition;
-    }
-
-    public struct WheelHit
-    {
-        public Collider collider { get; set; }
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public Vector3 forwardDir { get; set; }
-        public Vector3 sidewaysDir { get; set; }
-        public float force { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
-    }
-
     public class WheelCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float mass { get; set; } = 20f;
-        public float wheelDampingRate { get; set; } = 0.25f;
-        public float suspensionDistance { get; set; } = 0.3f;
-        public float forceAppPointDistance { get; set; }
-        public JointSpring suspensionSpring { get; set; } = new JointSpring { spring = 35000f, damper = 4500f, targetPosition = 0.5f };
         public WheelFrictionCurve forwardFriction { get; set; } = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
         public WheelFrictionCurve sidewaysFriction { get; set; } = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public float sprungMass { get { Rigidbody body = Car; return body == null ? 0f : body.mass / 4f; } }
 
         // The car this wheel carries; a scene's wheel that no car holds (a placeholder) goes with the player's car.
         private Rigidbody Car { get { return attachedRigidbody ?? Physics.MainCar; } }
 
         public bool isGrounded { get { Rigidbody body = Car; return body == null || body.OnFloor; } }
 
-        public float rpm
-        {
-            get
-            {
-                Rigidbody body = Car;
-                return body == null || !isGrounded ? 0f : body.velocity.x / (2f * Mathf.PI * Mathf.Max(radius, 0.01f)) * 60f;
-            }
-        }
-
-        public bool GetGroundHit(out WheelHit hit)
-        {
-            hit = new WheelHit();
-            if (!isGrounded)
-                return false;
-            Rigidbody body = Car;
-            hit.collider = Physics.Ground;
-            hit.point = transform.position + transform.rotation * center - Vector3.up * radius;
-            hit.normal = Vector3.up;
-            hit.forwardDir = transform.forward;
-            hit.sidewaysDir = transform.right;
-            hit.force = body == null ? 0f : body.mass * Physics.gravity.magnitude / 4f;
-            return true;
-        }
-
-        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
-        {
-            pos = transform.position + transform.rotation * center;
-            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
-        }
-
         internal override Bounds WorldBounds() { return Ball(center, radius); }
     }
 
     public class Joint : Component
     {
-        public Rigidbody connectedBody { get; set; }
-        public float breakForce { get; set; } = float.PositiveInfinity;
-        public float breakTorque { get; set; } = float.PositiveInfinity;
     }
 
     public class ConfigurableJoint : Joint { }
-
-    public struct RaycastHit
-    {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
-    }
 
     public static class Physics
     {

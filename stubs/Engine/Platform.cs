@@ -20,8 +20,6 @@ namespace UnityEngine
         /// <summary>Where the log lines go; the host prints them, tests may listen.</summary>
         public static event Action<string, LogType> LogWritten;
 
-        public static bool isDebugBuild { get { return true; } }
-
         private static void Write(object message, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
@@ -40,7 +38,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write(message, LogType.Error); }
 
         public static void LogException(Exception exception) { Write(exception, LogType.Exception); }
-
     }
 
     public static class PlayerPrefs
@@ -282,10 +279,6 @@ namespace UnityEngine
 
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
-        public static float dpi { get { return 96f; } }
-
-        public static int sleepTimeout { get; set; }
-
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         public static void SetResolution(int w, int h, bool full)
@@ -317,10 +310,6 @@ namespace UnityEngine
             if (index >= 0 && index < names.Length)
                 level = index;
         }
-
-        public static int antiAliasing { get; set; }
-
-        public static int vSyncCount { get; set; }
     }
 
     public class AudioListener : Behaviour
@@ -334,8 +323,6 @@ namespace UnityEngine
 
     public enum SystemLanguage { German = 9, English = 10, Unknown = 43 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-
     public static class Application
     {
         /// <summary>Set by Quit; the host ends when it sees it.</summary>
@@ -345,11 +332,7 @@ namespace UnityEngine
 
         public static string version { get; set; } = "1.0";
 
-        public static bool isEditor { get { return false; } }
-
         public static bool isPlaying { get { return true; } }
-
-        public static bool isMobilePlatform { get { return false; } }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 
@@ -358,20 +341,8 @@ namespace UnityEngine
             get { return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "de" ? SystemLanguage.German : SystemLanguage.English; }
         }
 
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-
-        public static int targetFrameRate { get; set; } = -1;
-
         /// <summary>The old scene load by build index.</summary>
         public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
-
-        public static bool runInBackground { get; set; }
-
-        public static string persistentDataPath { get { return Path.GetTempPath(); } }
-
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-
-        public static string productName { get { return "Racing"; } }
 
         public static void OpenURL(string url)
         {
@@ -389,12 +360,9 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    public enum CursorLockMode { None, Locked, Confined }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-
-        public static CursorLockMode lockState { get; set; }
     }
 }

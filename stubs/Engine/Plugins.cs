@@ -87,9 +87,7 @@ namespace SmartLocalization.Editor
 
 public class OSSubscriptionState
 {
-    public bool subscribed;
     public string userId;
-    public string pushToken;
 }
 
 public class OSSubscriptionStateChanges

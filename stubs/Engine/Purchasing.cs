@@ -34,8 +34,6 @@ namespace UnityEngine.Purchasing
     {
         public string localizedPriceString { get; set; } = string.Empty;
         public decimal localizedPrice { get; set; }
-        public string localizedTitle { get; set; } = string.Empty;
-        public string localizedDescription { get; set; } = string.Empty;
         public string isoCurrencyCode { get; set; } = string.Empty;
     }
 
@@ -46,7 +44,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; } = true;
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -93,12 +90,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule module, params IPurchasingModule[] modules) { return new ConfigurationBuilder(); }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            products.Add(new ProductDefinition(id, id, type));
-            return this;
-        }
 
         public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> definitions)
         {

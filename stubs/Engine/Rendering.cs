@@ -9,7 +9,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 
@@ -62,10 +61,6 @@ namespace UnityEngine
 
         public void SetTriangles(List<int> tris, int submesh) { SetTriangles(tris.ToArray(), submesh); }
 
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-
-        public void SetUVs(int channel, List<Vector2> uvs) { uv = uvs.ToArray(); }
-
         public void Clear()
         {
             verticesValue = new Vector3[0];
@@ -74,8 +69,6 @@ namespace UnityEngine
             uv = new Vector2[0];
             normals = new Vector3[0];
         }
-
-        public void MarkDynamic() { }
 
         public void RecalculateBounds()
         {
@@ -103,8 +96,6 @@ namespace UnityEngine
             }
             normals = n.Select(v => v.normalized).ToArray();
         }
-
-        public void RecalculateTangents() { }
 
         /// <summary>Appends each instance's mesh, moved by its matrix; each becomes a submesh unless merged.</summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
@@ -141,13 +132,7 @@ namespace UnityEngine
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
-
-    public enum FilterMode { Point, Bilinear, Trilinear }
-
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Material : Object
     {
@@ -174,10 +159,6 @@ namespace UnityEngine
 
         public Vector2 mainTextureOffset { get; set; }
 
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-
-        public int renderQueue { get; set; }
-
         public void SetColor(string name, Color value) { properties[name] = value; }
 
         public Color GetColor(string name) { return properties.TryGetValue(name, out object v) ? (Color)v : Color.white; }
@@ -191,16 +172,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { properties[name] = value; }
 
         public Texture GetTexture(string name) { return properties.TryGetValue(name, out object v) ? (Texture)v : null; }
-
-        public void SetVector(string name, Vector4 value) { properties[name] = value; }
-
-        public bool HasProperty(string name) { return properties.ContainsKey(name); }
-
-        public void EnableKeyword(string keyword) { properties["#" + keyword] = true; }
-
-        public void DisableKeyword(string keyword) { properties.Remove("#" + keyword); }
-
-        public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST"] = value; }
     }
 
     public class Renderer : Component
@@ -233,19 +204,10 @@ namespace UnityEngine
 
         public int sortingOrder { get; set; }
 
-        public string sortingLayerName { get; set; }
-
-        public bool receiveShadows { get; set; }
-
         public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
-
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh { get; set; }
-    }
 
     public class MeshFilter : Component
     {
@@ -276,25 +238,13 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
 
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
-
-        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
-
         public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
 
         public void Apply(bool updateMipmaps) { }
 
-        public byte[] EncodeToPNG() { return new byte[0]; }
-
         public byte[] EncodeToJPG() { return new byte[0]; }
-
-        public bool LoadImage(byte[] data) { return data != null; }
     }
 
     public class CanvasGroup : Behaviour
@@ -302,8 +252,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
 
         public bool interactable { get; set; } = true;
-
-        public bool blocksRaycasts { get; set; } = true;
 
         public bool ignoreParentGroups { get; set; }
     }

@@ -17,10 +17,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get; internal set; }
 
-        public bool isLoaded { get { return name != null; } }
-
-        public bool IsValid() { return name != null; }
-
         public GameObject[] GetRootGameObjects()
         {
             return World.Objects.Where(g => !g.destroyed && g.IsInScene && g.transform.parent == null).ToArray();
@@ -37,8 +33,6 @@ namespace UnityEngine.SceneManagement
         private static AsyncOperation pendingOperation;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static int sceneCountInBuildSettings { get { return Builders.Count; } }
 
         public static Scene GetActiveScene() { return active; }
 
@@ -141,9 +135,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -187,10 +179,6 @@ namespace UnityEngine
         {
             return Enum.TryParse(name.Replace(" ", string.Empty), true, out KeyCode key) ? key : KeyCode.None;
         }
-
-        public static bool anyKey { get { return held.Count > 0; } }
-
-        public static bool anyKeyDown { get { return down.Count > 0; } }
 
         public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
@@ -245,9 +233,5 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
 
         public static Touch[] touches { get { return new Touch[0]; } }
-
-        public static bool mousePresent { get { return true; } }
-
-        public static bool touchSupported { get { return false; } }
     }
 }

@@ -131,12 +131,6 @@ namespace UnityStandardAssets.ImageEffects
 
     public class DepthOfField : PostEffectsBase
     {
-        public bool visualizeFocus;
-        public float focalLength = 10f;
-        public float focalSize = 0.05f;
-        public float aperture = 0.5f;
-        public Transform focalTransform;
-        public float maxBlurSize = 2f;
     }
 }
 
@@ -147,9 +141,6 @@ namespace UnityStandardAssets.Water
         public enum WaterMode { Simple = 0, Reflective = 1, Refractive = 2 }
 
         public WaterMode waterMode = WaterMode.Refractive;
-        public bool disablePixelLights = true;
-        public int textureSize = 256;
-        public float clipPlaneOffset = 0.07f;
     }
 }
 

@@ -1,33 +1,19 @@
 // Stand-in for Unity's Timeline and Playables (UnityEngine.Timeline, UnityEngine.Playables): tracks hold clips,
-// a clip holds its asset; a graph makes script playables and resolves exposed references. Nothing plays.
+// a clip holds its asset; a graph makes script playables; exposed references give their default. Nothing plays.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public interface IExposedPropertyTable
-    {
-        Object GetReferenceValue(string id, out bool idValid);
-    }
+    public interface IExposedPropertyTable { }
 
-    /// <summary>A reference to a scene object that an asset keeps by name; the graph's table resolves it.</summary>
+    /// <summary>A reference to a scene object that an asset keeps; with no director's table here it gives its default.</summary>
     [Serializable]
     public struct ExposedReference<T> where T : Object
     {
-        public string exposedName;
         public Object defaultValue;
 
-        public T Resolve(IExposedPropertyTable resolver)
-        {
-            if (resolver != null && !string.IsNullOrEmpty(exposedName))
-            {
-                bool valid;
-                Object value = resolver.GetReferenceValue(exposedName, out valid);
-                if (valid)
-                    return value as T;
-            }
-            return defaultValue as T;
-        }
+        public T Resolve(IExposedPropertyTable resolver) { return defaultValue as T; }
     }
 }
 
@@ -39,12 +25,10 @@ namespace UnityEngine.Playables
 
     public abstract class PlayableAsset : ScriptableObject { }
 
-    /// <summary>The graph that owns the playables; a scene's director gives it the table of exposed references.</summary>
+    /// <summary>The graph that owns the playables; no scene's director gives it a table of exposed references.</summary>
     public struct PlayableGraph
     {
-        private IExposedPropertyTable resolver;
-
-        public IExposedPropertyTable GetResolver() { return resolver; }
+        public IExposedPropertyTable GetResolver() { return null; }
     }
 
     public struct Playable

@@ -174,7 +174,6 @@ public class LTDescr
     private int loops;
     private LeanTweenType ease = LeanTweenType.linear;
     private Action<float> onUpdate;
-    private Action onComplete;
 
     internal LTDescr(GameObject target, float time)
     {
@@ -187,16 +186,12 @@ public class LTDescr
 
     public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
 
-    public LTDescr setDelay(float delay) { this.delay = delay; return this; }
-
     public LTDescr setLoopPingPong() { loops = -1; return this; }
 
     /// <summary>Back and forth the given number of times, ending where it started.</summary>
     public LTDescr setLoopPingPong(int loops) { this.loops = loops <= 0 ? -1 : loops; return this; }
 
     public LTDescr setOnUpdate(Action<float> onUpdate) { this.onUpdate = onUpdate; return this; }
-
-    public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 
     /// <summary>Advances by dt; true when the tween has ended (or its object is gone).</summary>
     internal bool Step(float dt)
@@ -230,7 +225,6 @@ public class LTDescr
             if (backward || loops < 0 || --loops > 0)
                 return false;
         }
-        onComplete?.Invoke();
         return true;
     }
 
@@ -334,11 +328,6 @@ public static class LeanTween
         });
     }
 
-    public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
-    {
-        return Add(gameObject, time, () => gameObject.transform.localPosition, Vector4.zero, to, v => gameObject.transform.localPosition = v);
-    }
-
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
         return Add(gameObject, time, () => gameObject.transform.localScale, Vector4.zero, to, v => gameObject.transform.localScale = v);
@@ -348,6 +337,4 @@ public static class LeanTween
     {
         tweens.RemoveAll(t => t.target == gameObject);
     }
-
-    public static bool isTweening(GameObject gameObject) { return tweens.Any(t => t.target == gameObject); }
 }

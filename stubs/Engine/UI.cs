@@ -19,8 +19,6 @@ namespace UnityEngine.Events
     {
         private readonly List<Delegate> calls = new List<Delegate>();
 
-        public int GetPersistentEventCount() { return 0; }
-
         public void RemoveAllListeners() { calls.Clear(); }
 
         protected void AddCall(Delegate call)
@@ -99,8 +97,6 @@ namespace UnityEngine.EventSystems
         public GameObject firstSelectedGameObject { get; set; }
 
         public GameObject currentSelectedGameObject { get { return selected; } }
-
-        public bool sendNavigationEvents { get; set; } = true;
 
         public bool alreadySelecting { get; private set; }
 
@@ -208,9 +204,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public int clickCount { get; set; }
     }
 
     public enum MoveDirection { Left, Up, Right, Down, None }
@@ -219,7 +212,6 @@ namespace UnityEngine.EventSystems
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -233,8 +225,6 @@ namespace UnityEngine.EventSystems
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
-    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -247,8 +237,6 @@ namespace UnityEngine.UI
 
         public virtual Color color { get; set; } = Color.white;
 
-        public bool raycastTarget { get; set; } = true;
-
         public virtual Material material { get; set; }
 
         public CanvasRenderer canvasRenderer
@@ -260,17 +248,10 @@ namespace UnityEngine.UI
                 return canvasRendererValue;
             }
         }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { color = targetColor; }
-
-        public virtual void SetAllDirty() { }
     }
 
     public class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
@@ -279,22 +260,14 @@ namespace UnityEngine.UI
 
         public Sprite sprite { get; set; }
 
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
-
         public Type type { get; set; }
 
         public float fillAmount { get; set; } = 1f;
-
-        public bool preserveAspect { get; set; }
-
-        public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
-
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
     }
 
     public class Text : MaskableGraphic
@@ -306,8 +279,6 @@ namespace UnityEngine.UI
         public FontStyle fontStyle { get; set; }
 
         public TextAnchor alignment { get; set; }
-
-        public bool supportRichText { get; set; } = true;
     }
 
     public struct ColorBlock
@@ -363,12 +334,6 @@ namespace UnityEngine.UI
 
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 
-        protected bool hasSelection { get; private set; }
-
-        protected bool isPointerDown { get; private set; }
-
-        protected bool isPointerInside { get; private set; }
-
         public virtual bool IsInteractable()
         {
             if (!interactable)
@@ -421,22 +386,17 @@ namespace UnityEngine.UI
                 return;
             if (IsInteractable() && navigation.mode != Navigation.Mode.None)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left)
-                isPointerDown = false;
-        }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
 
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
 
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
+        public virtual void OnSelect(BaseEventData eventData) { }
 
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -473,9 +433,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
-        private float minValueField;
         private float maxValueField = 1f;
-        private bool wholeNumbersField;
         private float valueField;
         private SliderEvent onValueChangedValue;
         private int onValueChangedOwner;
@@ -486,27 +444,15 @@ namespace UnityEngine.UI
             set { InstanceState.Set(this, ref onValueChangedValue, ref onValueChangedOwner, value); }
         }
 
-        public float minValue { get { return minValueField; } set { minValueField = value; Set(valueField, true); } }
-
         public float maxValue { get { return maxValueField; } set { maxValueField = value; Set(valueField, true); } }
 
-        public bool wholeNumbers { get { return wholeNumbersField; } set { wholeNumbersField = value; Set(valueField, true); } }
-
         public virtual float value { get { return valueField; } set { Set(value, true); } }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback)
         {
-            float v = Mathf.Clamp(input, minValueField, maxValueField);
-            if (wholeNumbersField)
-                v = Mathf.Round(v);
+            float v = Mathf.Clamp(input, 0f, maxValueField);
             if (v == valueField)
                 return;
             valueField = v;
@@ -590,13 +536,6 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> newOptions) { AddOptions(newOptions.Select(s => new OptionData(s)).ToList()); }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            valueField = 0;
-            RefreshShownValue();
-        }
     }
 
     public class InputField : Selectable
@@ -633,15 +572,11 @@ namespace UnityEngine.UI
 
         public int characterLimit { get; set; }
 
-        public ContentType contentType { get; set; }
-
         public bool readOnly { get; set; }
 
         public bool isFocused { get; private set; }
 
         public string text { get { return textField; } set { SetText(value, true); } }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         private void SetText(string input, bool sendCallback)
         {
@@ -691,45 +626,27 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public Vector2 velocity { get; set; }
         public Vector2 normalizedPosition { get; set; }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return normalizedPosition.x; }
-            set { normalizedPosition = new Vector2(value, normalizedPosition.y); }
-        }
 
         public float verticalNormalizedPosition
         {
             get { return normalizedPosition.y; }
             set { normalizedPosition = new Vector2(normalizedPosition.x, value); }
         }
-
-        public void StopMovement() { velocity = Vector2.zero; }
     }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
 
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-
-        public ScaleMode uiScaleMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode { get; set; }
-        public float matchWidthOrHeight { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
 
     public class Shadow : UIBehaviour
     {
-        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance { get; set; } = new Vector2(1f, -1f);
-        public bool useGraphicAlpha { get; set; } = true;
     }
 
     public class Outline : Shadow { }
@@ -767,8 +684,6 @@ namespace TMPro
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; }
         public VertexGradient colorGradient { get; set; } = new VertexGradient(Color.white);
-        public bool enableVertexGradient { get; set; }
-        public bool richText { get; set; } = true;
 
         public float alpha
         {
@@ -828,8 +743,6 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-
         /// <summary>sizeDelta, widened by the parent's size where the anchors stretch, placed around the pivot.</summary>
         public Rect rect
         {
@@ -867,32 +780,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            Vector2 s = sizeDelta;
-            if (axis == Axis.Horizontal)
-                s.x = size;
-            else
-                s.y = size;
-            sizeDelta = s;
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++)
-                fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-
         internal void CopyRectFrom(RectTransform other)
         {
             anchorMin = other.anchorMin;
@@ -910,7 +797,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
 
@@ -945,33 +831,16 @@ namespace UnityEngine
 
         public void ResetTrigger(string name) { parameters[name] = false; }
 
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-
         public void SetFloat(string name, float value) { parameters[name] = value; }
 
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
 
         public void Play(string stateName) { currentState = stateName; }
 
         public void Play(string stateName, int layer) { currentState = stateName; }
 
         public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
-
-        public void Rebind()
-        {
-            parameters.Clear();
-            lastTrigger = null;
-            currentState = null;
-        }
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     [Flags]
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
@@ -1008,11 +877,8 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public DepthTextureMode depthTextureMode { get; set; }
         public RenderTexture targetTexture { get; set; }
 
@@ -1025,8 +891,6 @@ namespace UnityEngine
             get { return aspectValue ?? (pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight); }
             set { aspectValue = value; }
         }
-
-        public void ResetAspect() { aspectValue = null; }
 
         public void Render() { }
 
@@ -1067,22 +931,9 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float halfHeight = HalfHeight(local.z);
-            if (halfHeight == 0f)
-                return new Vector3(0.5f, 0.5f, local.z);
-            return new Vector3(local.x / (halfHeight * aspect) * 0.5f + 0.5f, local.y / halfHeight * 0.5f + 0.5f, local.z);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position) { return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z); }
-
         public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z); }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-
-        public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
@@ -1093,8 +944,6 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        private bool created;
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
@@ -1106,10 +955,6 @@ namespace UnityEngine
 
         public int depth { get; set; }
 
-        public bool Create() { created = true; return true; }
-
-        public void Release() { created = false; }
-
-        public bool IsCreated() { return created; }
+        public bool Create() { return true; }
     }
 }

@@ -18,7 +18,6 @@ namespace UnityEngine.Video
     {
         public delegate void EventHandler(VideoPlayer source);
 
-        public event EventHandler loopPointReached;
         public event EventHandler prepareCompleted;
         public event EventHandler started;
 
@@ -26,10 +25,8 @@ namespace UnityEngine.Video
         public VideoClip clip { get; set; }
         public string url { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool isLooping { get; set; }
         public VideoRenderMode renderMode { get; set; } = VideoRenderMode.MaterialOverride;
         public RenderTexture targetTexture { get; set; }
-        public Camera targetCamera { get; set; }
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
         public bool isPrepared { get; private set; }
@@ -72,8 +69,5 @@ namespace UnityEngine.Video
             isPrepared = false;
             time = 0d;
         }
-
-        // The clip never reaches its end here; kept for the scripts that subscribe.
-        internal void ReachLoopPoint() { loopPointReached?.Invoke(this); }
     }
 }

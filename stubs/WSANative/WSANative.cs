@@ -23,7 +23,6 @@ namespace CI.WSANative.Facebook.Core
     public class WSAFacebookError
     {
         public string Message { get; set; }
-        public int Code { get; set; }
     }
 }
 
@@ -31,11 +30,6 @@ namespace CI.WSANative.Facebook
 {
     public static class WSANativeFacebook
     {
-        public static void Login(List<string> permissions, Action<WSAFacebookLoginResult> response)
-        {
-            response(new WSAFacebookLoginResult { Success = false, ErrorMessage = "Not signed in" });
-        }
-
         public static void GetUserDetails(Action<WSAFacebookResponse<FacebookUser>> response)
         {
             response(new WSAFacebookResponse<FacebookUser> { Success = false, Error = new WSAFacebookError { Message = "Not signed in" } });
