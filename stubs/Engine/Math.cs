@@ -1010,40 +1010,6 @@ namespace UnityEngine
         public static float Round(float f) { return (float)System.Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
-        public static float Min(params float[] values)
-        {
-            if (values == null || values.Length == 0)
-            {
-                return 0f;
-            }
-            float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values == null || values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] < m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
         public static float Max(params float[] values)
         {
             if (values == null || values.Length == 0)
@@ -1051,23 +1017,6 @@ namespace UnityEngine
                 return 0f;
             }
             float m = values[0];
-            for (int i = 1; i < values.Length; i++)
-            {
-                if (values[i] > m)
-                {
-                    m = values[i];
-                }
-            }
-            return m;
-        }
-
-        public static int Max(params int[] values)
-        {
-            if (values == null || values.Length == 0)
-            {
-                return 0;
-            }
-            int m = values[0];
             for (int i = 1; i < values.Length; i++)
             {
                 if (values[i] > m)
