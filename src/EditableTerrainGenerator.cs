@@ -69,6 +69,12 @@ public class EditableTerrainGenerator : MonoBehaviour
     // Used to reset the terrain to its default state (one segment).
     public void Reset()
     {
+        // The engine also calls Reset when the component is added, before Setup or Load made the pools: nothing to
+        // reset then.
+        if (!this.IsSetup())
+        {
+            return;
+        }
         this.spline = new Spline(null, null);
         this.DeleteAllPrefabClones();
         this.DeleteAllChunks();

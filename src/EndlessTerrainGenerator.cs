@@ -77,6 +77,10 @@ public class EndlessTerrainGenerator : MonoBehaviour
     }
     public void Reset()
     {
+        // The engine also calls Reset when the component is added, before Load made the pools: nothing to reset then.
+        if (this.endlessPrefabPool == null) {
+            return;
+        }
         // Order matters: rule state is reset first, then clones and chunks are removed, then a new
         // seed builds fresh terrain.
         this.endlessPrefabPool.ResetAllEndlessPrefabs();
@@ -315,7 +319,7 @@ public class EndlessTerrainGenerator : MonoBehaviour
         terrainRenderer.Update();
         // Viewport (1, 0) is the right lower corner of the view; the depth puts that point on this
         // object's plane, then it is made local.
-        Vector3 viewPosition  = transform.InverseTransformPoint(mainCamera.ViewportToWorldPoint(new Vector3(1f, 0f, Mathf.Abs(mainCamera. transform.position.z) - transform.position.z)));
+        Vector3 viewPosition  = transform.InverseTransformPoint(mainCamera.ViewportToWorldPoint(new Vector3(1f, 0f, transform.position.z - mainCamera. transform.position.z)));
         // When the right edge of the view comes within the renderer offset of the last chunk's
         // end, one more chunk is appended.
         if (viewPosition.x >= this.chunkPool.GetEndPoint().x - terrainRenderer.offset)

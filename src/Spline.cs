@@ -164,6 +164,11 @@ public class Spline {
     /// </summary>
     public void InsertCurve(int curveIndex, Vector3[] newControlPoints) {
         int index = curveIndex * 3;
+        // A spline emptied by DeleteCurve starts again from the anchor at the origin, as a new one does.
+        if(controlPoints.Count == 0) {
+            controlPoints.Add(Vector3.zero);
+            controlPointModes.Add(ControlPointMode.Free);
+        }
         for(int i = 0; i < newControlPoints.Length; i++) {
             controlPoints.Insert(index + i + 1, newControlPoints[i]);
         }

@@ -42,7 +42,7 @@ public class TerrainRenderer {
         }
 
         // Cuando la camara se mueve a la derecha
-        var min = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(0, 0, Mathf.Abs(camera.transform.position.z) - transform.position.z)));
+        var min = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(0, 0, transform.position.z - camera.transform.position.z)));
         
         // Si el chunk minimo es menor que el total de chunks disponibles
         if(this.min <= chunkPool.chunks.Count-1) {
@@ -70,7 +70,7 @@ public class TerrainRenderer {
         }
 
         // Cuando la camara se mueve a la izquierda
-        var max = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(1, 0, Mathf.Abs(camera.transform.position.z) - transform.position.z)));
+        var max = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(1, 0, transform.position.z - camera.transform.position.z)));
         
         // Si el chunk maximo es mayor que 0
         if(this.max >= 0) {

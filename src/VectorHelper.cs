@@ -6,8 +6,7 @@ public static class VectorHelper
     {
         var p1p = p - p1;
         var p1p2 = p2 - p1;
-        // t is the raw dot product, not divided by the squared segment length.
-        var t = Vector3.Dot(p1p, p1p2);
-        return p + t * p1p2;
+        var t = Mathf.Clamp01(Vector3.Dot(p1p, p1p2) / p1p2.sqrMagnitude);
+        return p1 + t * p1p2;
     }
 }

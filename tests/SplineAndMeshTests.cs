@@ -61,6 +61,13 @@ public class SplineAndMeshTests
     }
 
     [Fact]
+    public void VectorHelperGivesTheClosestPointOnTheSegment()
+    {
+        Assert.Equal(new Vector3(1, 0, 0), VectorHelper.ClosestPointOnSegment(new Vector3(1, 5, 0), Vector3.zero, new Vector3(4, 0, 0)));
+        Assert.Equal(new Vector3(4, 0, 0), VectorHelper.ClosestPointOnSegment(new Vector3(9, 1, 0), Vector3.zero, new Vector3(4, 0, 0)));
+    }
+
+    [Fact]
     public void ParallelExtrudesAStripAndFlatDropsAWallToThePivot()
     {
         var points = new List<Vector3> { new Vector3(0, 2, 0), new Vector3(1, 3, 0) };

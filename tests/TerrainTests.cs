@@ -50,6 +50,7 @@ public class TerrainTests
             clonesData = { new CloneData { position = new Vector3(4.5f, 0, 1), offset = 0.5f }, new CloneData { position = new Vector3(7.5f, 0, 2) } } } } };
         var terrain = new GameObject("EditableTerrain");
         var generator = terrain.AddComponent<EditableTerrainGenerator>();
+        generator.Reset(); // the editor's call on adding the component: nothing to reset yet
         generator.terrainData = new TerrainData { segmentsLength = 0.25f, width = 4 };
         generator.splineData = splineData;
         generator.prefabPoolData = poolData;
@@ -111,6 +112,15 @@ public class TerrainTests
         Assert.Equal(3, generator.GetChunksCount());
         Assert.Equal(before[0], clone(0));
         Assert.Equal(new Vector3(2, 2, 2), generator.GetPrefabCloneLocalScale(0, 1));
+
+        // Deleting every chunk empties the spline; a new chunk starts again from the origin.
+        for (int i = 2; i >= 0; i--)
+        {
+            generator.DeleteChunk(i);
+        }
+        generator.InsertChunk(0);
+        Assert.Equal(1, generator.GetChunksCount());
+        Assert.Equal(V(3, 0), generator.GetControlPoint(3));
         Object.DestroyImmediate(terrain);
     }
 
@@ -121,6 +131,7 @@ public class TerrainTests
             minPositionZ = 1, maxPositionZ = 3, minGroupSize = 2, maxGroupSize = 3 };
         var terrain = new GameObject("EndlessTerrain");
         var generator = terrain.AddComponent<EndlessTerrainGenerator>();
+        generator.Reset(); // the editor's call on adding the component: nothing to reset yet
         generator.terrainData = new TerrainData { segmentsLength = 0.5f, width = 4 };
         generator.noiseData = new NoiseData { seed = 7, frequency = 0.1f, amplitude = 3 };
         generator.endlessPrefabPoolData = new EndlessPrefabPoolData { endlessPrefabsData = { new EndlessPrefabData(Resources.Load<GameObject>("TerrainTree"), rule) } };
