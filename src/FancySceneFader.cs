@@ -67,6 +67,8 @@ public class FancySceneFader : MonoBehaviour
     {
         int steps = 21;
         int count = 0;
+        // A fade-out that ran before this fade-in is over.
+        fadeOutInProgress = false;
 
         foreach (GameObject obj in allObjects)
         {

@@ -11,7 +11,7 @@ public class MobileUIAdjust : MonoBehaviour
 	void Start()
 	{
 		if (Assets.GameSettings.Instance.IsMobile) {
-			transform.localScale = Vector3.Scale (transform.localScale, mobileScaleFactor);
+			transform.localScale = Vector3.Scale (transform.localScale, new Vector3 (mobileScaleFactor.x, mobileScaleFactor.y, 1));
 			transform.localPosition += new Vector3 (mobilePositionOffset.x, mobilePositionOffset.y);
 		}
 	}

@@ -15,8 +15,8 @@ public class RandomRotate : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
-        // Rotate is relative and rot keeps growing each frame, so the spin speeds up every frame.
-        this.transform.Rotate(0, 0, this.rot);	//現在の角度から回転する
-        this.rot += this.add_rot;				//次に回転する角度を増加
+        // rot is the angle shown; it grows by the random speed (degrees a second) over each frame's time.
+        this.transform.localEulerAngles = new Vector3(this.transform.localEulerAngles.x, this.transform.localEulerAngles.y, this.rot);	//現在の角度から回転する
+        this.rot += this.add_rot * Time.deltaTime;	//次に回転する角度を増加
 	}
 }

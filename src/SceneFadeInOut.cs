@@ -73,5 +73,8 @@ public class SceneFadeInOut : MonoBehaviour
 			image.color = new Color(0, 0, 0, alpha);
 			yield return new WaitForSecondsRealtime(0.01f);
 		}
+
+		// Float steps can stop short of 0, so full transparency is set explicitly.
+		image.color = new Color(0, 0, 0, 0);
 	}
 }

@@ -16,8 +16,8 @@ public class ShotParticle_Scale : MonoBehaviour
         this.length = 0f;
         this.time = 0f;
 
-        // Captured once at Start. The parent's rotation is applied to it every frame.
-        this.forwad = this.transform.forward;
+        // Captured once at Start, relative to the parent. The parent's rotation is applied to it every frame.
+        this.forwad = this.transform.localRotation * Vector3.forward;
 
         Quaternion Rotation = this.transform.parent.rotation; 
         Vector3 vecRotate = Rotation *forwad;

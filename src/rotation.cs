@@ -7,9 +7,9 @@ public class rotation : MonoBehaviour
     public float zRotation;
     
 
-void Start() {
+void OnEnable() {
     
-	// Adds the angles about 60 times a second (every 0.0167 s), whatever the frame rate.
+	// Adds the angles about 60 times a second (every 0.0167 s), whatever the frame rate, again after each OnDisable.
 	InvokeRepeating("rotate",0,0.0167f);
 }
 

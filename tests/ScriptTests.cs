@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// Small scripts on their objects, as a scene holds them: the Cinemachine camera follow, the flash and the image
-/// effect, and the scene change when a flyer walks into a scene changer.
+/// effect, the shot's line, and the scene change when a flyer walks into a scene changer.
 /// </summary>
 public class ScriptTests : GameFixture
 {
@@ -98,6 +98,21 @@ public class ScriptTests : GameFixture
         PlayerLoopRunner.RunFrame();
         var material = (Material)typeof(ImageEffectBase).GetProperty("material", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(effect);
         Assert.Same(effect.textureRamp, material.GetTexture("_RampTex"));
+    }
+
+    [Fact]
+    public void AShotLineGrowsAlongItsTurnedParentsAim()
+    {
+        var gun = new GameObject("Gun");
+        gun.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var shot = new GameObject("Shot");
+        shot.transform.SetParent(gun.transform, false);
+        LineRenderer line = shot.AddComponent<LineRenderer>();
+        shot.AddComponent<ShotParticle_Scale>();
+        PlayerLoopRunner.RunFrames(3);
+        Vector3 end = line.GetPosition(1);
+        Assert.True(end.x > 0.1f && Mathf.Abs(end.z) < 0.001f, end.ToString());
+        Object.DestroyImmediate(gun);
     }
 
     [Fact]

@@ -265,6 +265,8 @@ namespace UnityEngine
                 Positions[index] = position;
         }
 
+        public Vector3 GetPosition(int index) { return Positions[index]; }
+
         public void SetWidth(float start, float end)
         {
             startWidth = start;
