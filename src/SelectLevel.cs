@@ -234,7 +234,15 @@ public class SelectLevel : MonoBehaviour
             // Coroutine pauses until the request completes; the response text is then parsed as
             // JSON.
             yield return multiplayerGameInitFormAction;
-            MultiplayerGameInitResult2 multiplayerGameInitResult = JsonUtility.FromJson<MultiplayerGameInitResult2>(multiplayerGameInitFormAction.text);
+            MultiplayerGameInitResult2 multiplayerGameInitResult = string.IsNullOrEmpty(multiplayerGameInitFormAction.error) ? JsonUtility.FromJson<MultiplayerGameInitResult2>(multiplayerGameInitFormAction.text) : null;
+            multiplayerGameInitFormAction.Dispose();
+
+            if (multiplayerGameInitResult == null) // request failed
+            {
+                MessageBox.Show(SmartLocalization.LanguageManager.Instance.GetTextValue("StartChallenge"), SmartLocalization.LanguageManager.Instance.GetTextValue("CheckInternetConnection"), MessageBoxButtons.OK, delegate { ClickBackButton(); }, null);
+                yield break;
+            }
+
             // Server-supplied 1-based level numbers; they index AvailableLevels, VideoClips and
             // LevelImages as n - 1.
             this.availableLevelIndexList = multiplayerGameInitResult.LevelIndexList;
@@ -274,6 +282,7 @@ public class SelectLevel : MonoBehaviour
             this.availableLevelIndexList = Enumerable.Range(1, Level.AvailableLevels.Length).ToArray();
         }
 
+        List<int> cardLevelIndexList = new List<int>();
         foreach (var levelIndex in availableLevelIndexList)
         {
             var level = Level.AvailableLevels[levelIndex - 1];
@@ -292,6 +301,7 @@ public class SelectLevel : MonoBehaviour
                 continue;
             }
 
+            cardLevelIndexList.Add(levelIndex);
             var newGameObject = GameObject.Instantiate(this.selectLevelListItem);
             newGameObject.transform.SetParent(this.levelList.transform, false);
             newGameObject.transform.Find("Video").gameObject.GetComponent<VideoPlayer>().clip = MainMenu.VideoClips[levelIndex - 1];
@@ -372,6 +382,9 @@ public class SelectLevel : MonoBehaviour
                 newGameObject.transform.Find("PanelLocked/LevelCost").gameObject.GetComponent<Text>().text = string.Format("{0} {1}-{2}", SmartLocalization.LanguageManager.Instance.GetTextValue("Win"), level.MultiplayerDiamondsMin, level.MultiplayerDiamondsMax);
             }
         }
+
+        // From here on card i shows level availableLevelIndexList[i]; the skipped levels have no card.
+        this.availableLevelIndexList = cardLevelIndexList.ToArray();
 
         // A trailing "Coming soon" card in single player, so childCount is one more than the
         // number of level cards.
@@ -473,8 +486,8 @@ public class SelectLevel : MonoBehaviour
     }
 
     /// <summary>
-    /// i is an index into AvailableLevels. Stars under the reached count are dimmed to 10% alpha;
-    /// the rest keep their prefab colour.
+    /// i is an index into AvailableLevels. Stars beyond the reached count are dimmed to 10% alpha;
+    /// the reached ones are shown at full alpha.
     /// </summary>
     static void SetStars(int i, GameObject levelListItem)
     {
@@ -483,18 +496,9 @@ public class SelectLevel : MonoBehaviour
             levelListItem.transform.Find("PanelStars").gameObject.SetActive(true);
             levelListItem.transform.Find("PanelLocked").gameObject.SetActive(false);
 
-            if (Level.AvailableLevels[i].StarsReached < 1)
-            {
-                levelListItem.transform.Find("PanelStars/ImageStar1").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.1f);
-            }
-            if (Level.AvailableLevels[i].StarsReached < 2)
-            {
-                levelListItem.transform.Find("PanelStars/ImageStar2").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.1f);
-            }
-            if (Level.AvailableLevels[i].StarsReached < 3)
-            {
-                levelListItem.transform.Find("PanelStars/ImageStar3").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 0.1f);
-            }
+            levelListItem.transform.Find("PanelStars/ImageStar1").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, Level.AvailableLevels[i].StarsReached < 1 ? 0.1f : 1f);
+            levelListItem.transform.Find("PanelStars/ImageStar2").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, Level.AvailableLevels[i].StarsReached < 2 ? 0.1f : 1f);
+            levelListItem.transform.Find("PanelStars/ImageStar3").gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, Level.AvailableLevels[i].StarsReached < 3 ? 0.1f : 1f);
         }
         else
         {
@@ -513,12 +517,15 @@ public class SelectLevel : MonoBehaviour
     }
 
     /// <summary>
-    /// Maps the card index back to its level number; on the trailing "Coming soon" card this index
-    /// is past the end of the list.
+    /// Maps the card index back to its level number; the trailing "Coming soon" card has none and
+    /// keeps the video of the level before it.
     /// </summary>
     private void SetBackgroundVideo()
     {
-        this.transform.Find("Panel/BackgroundVideo").gameObject.GetComponent<VideoPlayer>().clip = MainMenu.VideoClips[this.availableLevelIndexList[this.currentSelectedLevel] - 1];
+        if (this.currentSelectedLevel < this.availableLevelIndexList.Length)
+        {
+            this.transform.Find("Panel/BackgroundVideo").gameObject.GetComponent<VideoPlayer>().clip = MainMenu.VideoClips[this.availableLevelIndexList[this.currentSelectedLevel] - 1];
+        }
     }
 
     /// <summary>
@@ -571,10 +578,9 @@ public class SelectLevel : MonoBehaviour
                     childEaseUI.FinalScale = new Vector2(1, 1);
                     childEaseUI.ScaleIn();
 
-                    // Uses the card index as a level index, which only matches when the card order
-                    // equals AvailableLevels.
-                    if (i < Level.AvailableLevels.Length - 1 && 
-                        !Level.AvailableLevels[i].IsLocked)
+                    // The "Coming soon" card has no level and gets no shine.
+                    if (i < this.availableLevelIndexList.Length &&
+                        !Level.AvailableLevels[this.availableLevelIndexList[i] - 1].IsLocked)
                     {
                         backgroundShine.SetActive(true);
                     }
@@ -676,8 +682,8 @@ public class SelectLevel : MonoBehaviour
                     childEaseUI.FinalScale = new Vector2(1, 1);
                     childEaseUI.ScaleIn();
 
-                    if (i < Level.AvailableLevels.Length - 1 && 
-                        !Level.AvailableLevels[i].IsLocked)
+                    if (i < this.availableLevelIndexList.Length &&
+                        !Level.AvailableLevels[this.availableLevelIndexList[i] - 1].IsLocked)
                     {
                         backgroundShine.SetActive(true);
                     }
@@ -705,14 +711,14 @@ public class SelectLevel : MonoBehaviour
     }
 
     /// <summary>
-    /// Refreshes stars by card index, assuming card i shows AvailableLevels[i].
+    /// Refreshes the stars of each level card; the "Coming soon" card has none.
     /// </summary>
     public void UpdateLevelStars()
     {
-        for (int i = 0; i < this.levelList.transform.childCount; i++)
+        for (int i = 0; i < this.availableLevelIndexList.Length; i++)
         {
             GameObject levelListItem = this.levelList.transform.GetChild(i).gameObject;
-            SelectLevel.SetStars(i, levelListItem);
+            SelectLevel.SetStars(this.availableLevelIndexList[i] - 1, levelListItem);
         }
 
     }
