@@ -33,6 +33,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
     private FacebookExistingUserInfo facebookExistingUserInfo;
     private GameObject newsWindow;
     private GameObject facebookCloseButton;
+    private GameObject facebookButton;
     private GameObject internalAdWindow;
     private GameObject loadUserInfoWindowTitle;    
     private GameObject loadUserInfoWindowLoadingAnimation;
@@ -92,7 +93,8 @@ public class MainMenu : MonoBehaviour, IStoreListener
         System.Diagnostics.Stopwatch stopWatch = new System.Diagnostics.Stopwatch();
         stopWatch.Start();
         GameStatus.Instance.Reset(true);
-        GameObject.Find("FacebookButton").SetActive(false);
+        facebookButton = GameObject.Find("FacebookButton");
+        facebookButton.SetActive(false);
         GameObject.Find("WindowsStoreLogo").SetActive(false);
         GameObject.Find("AndroidStoreLogo").SetActive(false);
         GameObject.Find("BuyCoinsPanel").SetActive(false);
@@ -326,7 +328,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         if (showStartMenu)
         {
-            loadUserInfoWindow.GetComponentInChildren<EaseUI>().MoveOut();
+            loadUserInfoWindow.GetComponentInChildren<EaseUI>(true).MoveOut();
             yield return new WaitForSeconds(0.5f);
 
             loadUserInfoWindow.SetActive(false);
@@ -920,7 +922,13 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
 		yield return friendListResult;
 
-		FriendsListResult friends = JsonUtility.FromJson<FriendsListResult>(friendListResult.text);
+		FriendsListResult friends = string.IsNullOrEmpty(friendListResult.error) ? JsonUtility.FromJson<FriendsListResult>(friendListResult.text) : null;
+
+		if (friends == null)
+		{
+			multiplayerFriendsList.transform.Find("LoadingAnimation").GetComponent<LoadingAnimation>().StopAnimation();
+			yield break;
+		}
 
 		foreach (FriendsListEntry item in friends.FriendList)
 		{
@@ -1058,7 +1066,13 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         yield return searchResult;
 
-        UserSearchResult playerSearchResult = JsonUtility.FromJson<UserSearchResult>(searchResult.text);
+        UserSearchResult playerSearchResult = string.IsNullOrEmpty(searchResult.error) ? JsonUtility.FromJson<UserSearchResult>(searchResult.text) : null;
+
+        if (playerSearchResult == null)
+        {
+            multiplayerNewGameSearch.transform.Find("SearchUserResultPanel/LoadingAnimation").GetComponent<LoadingAnimation>().StopAnimation();
+            yield break;
+        }
 
         foreach (UserSearchResultItem item in playerSearchResult.UserList)
         {
@@ -1153,7 +1167,12 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         yield return result;
 
-        MultiPlayerGamesCompleted completedGames = JsonUtility.FromJson<MultiPlayerGamesCompleted>(result.text);
+        MultiPlayerGamesCompleted completedGames = string.IsNullOrEmpty(result.error) ? JsonUtility.FromJson<MultiPlayerGamesCompleted>(result.text) : null;
+
+        if (completedGames == null)
+        {
+            yield break;
+        }
 
         foreach (MultiPlayerGamesCompletedEntry multiplayerGame in completedGames.GamesCompletedList)
         {
@@ -1939,7 +1958,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
 			yield return data2connect;
 
-			GameObject.Find("FacebookButton").transform.Find("Connected").gameObject.SetActive(true);
+			facebookButton.transform.Find("Connected").gameObject.SetActive(true);
         }
         else
         {
@@ -2014,7 +2033,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
         playerInfoWindow.transform.Find("Window/PanelFacebook/Connect").gameObject.SetActive(false);
         playerInfoWindow.transform.Find("Window/PanelFacebook/Connected").gameObject.SetActive(true);
 
-        GameObject.Find("FacebookButton").transform.Find("Connected").gameObject.SetActive(true);
+        facebookButton.transform.Find("Connected").gameObject.SetActive(true);
     }
 
 	private IEnumerator DoFacebookConnectLocal(string playerGuid)
@@ -2033,7 +2052,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         playerInfoWindow.transform.Find("Window/PanelFacebook/Connect").gameObject.SetActive(false);
         playerInfoWindow.transform.Find("Window/PanelFacebook/Connected").gameObject.SetActive(true);
-        GameObject.Find("FacebookButton").transform.Find("Connected").gameObject.SetActive(true);
+        facebookButton.transform.Find("Connected").gameObject.SetActive(true);
     }
 
     private void LoginCallback(ILoginResult result)
@@ -2638,8 +2657,11 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
             yield return leaderboardData;
 
-            int changeUserInfo = -99;
-            int.TryParse(leaderboardData.text, out changeUserInfo);
+            int changeUserInfo;
+            if (!int.TryParse(leaderboardData.text, out changeUserInfo))
+            {
+                changeUserInfo = -99;
+            }
 
             if (changeUserInfo == 0)
             {
