@@ -406,8 +406,9 @@ public class Settings : MonoBehaviour
 
         var screenQuality = settings.First(x => x.Name == @"QUALITY");
         // The stored quality name is compared with the selected entry's Name. Auto's Name is
-        // "Auto", so choosing Auto stores the last available quality's Name as ScreenQuality.
-        if (GameSettings.Instance.ScreenQuality != screenQuality.Items[screenQuality.SelectedIndex].Name)
+        // "Auto", so choosing Auto stores the last available quality's Name as ScreenQuality;
+        // while Auto is on, choosing that last quality itself is still a change.
+        if (GameSettings.Instance.ScreenQuality != screenQuality.Items[screenQuality.SelectedIndex].Name || GameSettings.Instance.AutoScreenQuality)
         {
             if (screenQuality.SelectedIndex == 0)
             {
@@ -476,6 +477,7 @@ public class Settings : MonoBehaviour
         UnityWebRequest userPrefsdWebRequest = UnityWebRequest.Post(userPrefsUri, data);
         // The response is neither checked nor used.
         yield return userPrefsdWebRequest.SendWebRequest();
+        userPrefsdWebRequest.Dispose();
     }
 
     public int NumberOfSettings

@@ -501,7 +501,7 @@ namespace Assets
             yield return userInfoData;
             string data = userInfoData.text;
             UserMinimalInfo userInfo = JsonUtility.FromJson<UserMinimalInfo>(userInfoData.text);
-            if (userInfo.ResultValue == 0)
+            if (userInfo != null && userInfo.ResultValue == 0)
             {
                 Instance.MyMoney.Coins = userInfo.Coins;
                 Instance.MyMoney.Diamonds = userInfo.Diamonds;
