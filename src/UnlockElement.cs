@@ -145,12 +145,15 @@ public class UnlockElement : MonoBehaviour
     }
 
     /// <summary>
-    /// The dialog is hidden before the callbacks run, so a handler may reopen it with
-    /// SetInformation without being undone here. BuySuccessFul fires before Closed.
+    /// The dialog is hidden and the focus handed back before the callbacks run, so a handler may
+    /// reopen it with SetInformation without being undone here. BuySuccessFul fires before Closed.
     /// </summary>
     public void Buy()
     {
         gameObject.SetActive(false);
+        // Focus is restored first, so a reopen records the element focused before opening again
+        // and any selection a callback makes is kept.
+        EventSystem.current.SetSelectedGameObject(oldFocusedElement);
         if (BuySuccessFul != null)
         {
             BuySuccessFul();
@@ -160,15 +163,12 @@ public class UnlockElement : MonoBehaviour
         {
             Closed();
         }
-
-        // Focus is restored last, so any selection a callback made is overridden by the element
-        // focused before opening.
-        EventSystem.current.SetSelectedGameObject(oldFocusedElement);
     }
 
     public void Cancel()
     {
         gameObject.SetActive(false);
+        EventSystem.current.SetSelectedGameObject(oldFocusedElement);
         if (BuyCanceled != null)
         {
             BuyCanceled();
@@ -178,7 +178,5 @@ public class UnlockElement : MonoBehaviour
         {
             Closed();
         }
-
-        EventSystem.current.SetSelectedGameObject(oldFocusedElement);
     }
 }
