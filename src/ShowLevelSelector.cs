@@ -4,8 +4,8 @@ public class ShowLevelSelector : MonoBehaviour
 {
     public void OnClick()
     {
-        // GameObject.Find skips inactive objects, so both menus must be active when clicked.
+        // GameObject.Find skips inactive objects, so the hidden level-select menu is found by its script.
         GameObject.Find("StartMenu").SetActive(false);
-        GameObject.Find("SelectLevel").SetActive(true);
+        FindObjectOfType<SelectLevel>(true).gameObject.SetActive(true);
     }
 }

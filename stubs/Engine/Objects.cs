@@ -86,14 +86,16 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return FindObjectsOfType(typeof(T), includeInactive).Cast<T>().FirstOrDefault(); }
+
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 
-        public static Object[] FindObjectsOfType(Type type)
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive = false)
         {
             var found = new List<Object>();
-            foreach (GameObject go in World.Objects.Where(g => g.activeInHierarchy && g.IsInScene))
+            foreach (GameObject go in World.Objects.Where(g => (includeInactive || g.activeInHierarchy) && g.IsInScene))
             {
                 if (type.IsInstanceOfType(go))
                     found.Add(go);
