@@ -53,7 +53,7 @@ public class EloHighscore : MonoBehaviour
     public void OnClickPlayer1()
     {
         // The podium button needs its entry to exist and no dialog or level selection to be open.
-        if (eloList.Entries.Length > 0 && !MessageBox.IsActive && !selectLevel.IsActive)
+        if (eloList != null && eloList.Entries.Length > 0 && !MessageBox.IsActive && !selectLevel.IsActive)
         {
             StartMultiPlayerGame(eloList.Entries[0] as MultiplayerLeaderboardEntry);
         }
@@ -61,7 +61,7 @@ public class EloHighscore : MonoBehaviour
 
     public void OnClickPlayer2()
     {
-        if (eloList.Entries.Length > 1 && !MessageBox.IsActive && !selectLevel.IsActive)
+        if (eloList != null && eloList.Entries.Length > 1 && !MessageBox.IsActive && !selectLevel.IsActive)
         {
             StartMultiPlayerGame(eloList.Entries[1] as MultiplayerLeaderboardEntry);
         }
@@ -69,7 +69,7 @@ public class EloHighscore : MonoBehaviour
 
     public void OnClickPlayer3()
     {
-        if (eloList.Entries.Length > 2 && !MessageBox.IsActive && !selectLevel.IsActive)
+        if (eloList != null && eloList.Entries.Length > 2 && !MessageBox.IsActive && !selectLevel.IsActive)
         {
             StartMultiPlayerGame(eloList.Entries[2] as MultiplayerLeaderboardEntry);
         }
@@ -82,11 +82,14 @@ public class EloHighscore : MonoBehaviour
 
     private IEnumerator LoadEloImpl()
     {
+        loadingAnimation.SetActive(true);
+        loadingAnimation.GetComponent<LoadingAnimation>().BeginAnimation();
         WWW result = new WWW(string.Format("https://www.racing-api.example/xracer25d/api/MultiplayerLeaderboard?UserId={0}&HashValue={1}", 
             GameSettings.Instance.PlayerId, WWW.EscapeURL(HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId))));
         yield return result;
 
-        eloList = JsonUtility.FromJson<MultiplayerLeaderboard>(result.text);
+        eloList = string.IsNullOrEmpty(result.error) ? JsonUtility.FromJson<MultiplayerLeaderboard>(result.text) : null;
+        result.Dispose();
 
         try
         {
@@ -94,8 +97,12 @@ public class EloHighscore : MonoBehaviour
             foreach (Transform child in hallOfFameList.transform) children.Add(child.gameObject);
             children.ForEach(child => Destroy(child));
 
-            loadingAnimation.SetActive(true);
-            loadingAnimation.GetComponent<LoadingAnimation>().BeginAnimation();
+            // A failed download leaves the list and the podium empty.
+            if (eloList == null)
+            {
+                yield break;
+            }
+
             int previousPosition = 0;
 
             // The first three entries go to the podium texts below, so the scrolling list starts
