@@ -16,11 +16,11 @@ public class MessageBox : MonoBehaviour {
 	}
 
 	void Update() {
-		// Escape or keypad Enter answers "No" on a YesNo box and "OK" on an OK box.
+		// Escape answers "No" on a YesNo box, keypad Enter "Yes"; either answers "OK" on an OK box.
 		if (Input.GetKeyDown (KeyCode.Escape) || Input.GetKeyDown (KeyCode.KeypadEnter)) {
-			if (this.messageBoxButtons == MessageBoxButtons.YesNo) {
+			if (this.messageBoxButtons == MessageBoxButtons.YesNo && Input.GetKeyDown (KeyCode.Escape)) {
 				 Button2Clicked ();
-			} else if (this.messageBoxButtons == MessageBoxButtons.OK) {
+			} else {
 				 Button1Clicked ();
 			}
 		}
