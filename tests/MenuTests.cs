@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Assets;
@@ -7,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using Xunit;
 
 /// <summary>
@@ -87,6 +89,65 @@ public class MenuTests : GameFixture
     }
 
     [Fact]
+    public void TheComingSoonCardKeepsTheLastLevelsVideoAndARefreshShowsTheStarsEarnedSince()
+    {
+        StartMenu(u => { u.Level(1).Stars = 1; u.Coins = 2500; });
+        var exceptions = new List<string>();
+        Action<string, LogType> listener = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        Debug.LogWritten += listener;
+        try
+        {
+            menu.OnClickStart();
+            RunUntil(() => Existing("SelectLevel/Window/LevelList")?.transform.childCount == Level.AvailableLevels.Length + 1);
+            ChooseCard(Level.AvailableLevels.Length);
+            Assert.Same(MainMenu.VideoClips[Level.AvailableLevels.Length - 1], Existing("SelectLevel/Panel/BackgroundVideo").GetComponent<VideoPlayer>().clip);
+
+            // Buying level 2 reloads the profile and refreshes the cards, level 1's now with the three stars the server counts.
+            Assert.Equal(0.1f, Card(0).Find("PanelStars/ImageStar3").GetComponent<Image>().color.a);
+            user.Level(1).Stars = 3;
+            ChooseCard(1);
+            Existing("BuySomething(Clone)").GetComponent<UnlockElement>().Buy();
+            RunUntil(() => !Level.AvailableLevels[1].IsLocked);
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Equal(1f, Card(0).Find("PanelStars/ImageStar3").GetComponent<Image>().color.a);
+            Assert.Empty(exceptions);
+        }
+        finally
+        {
+            Debug.LogWritten -= listener;
+        }
+    }
+
+    [Fact]
+    public void ABuyDialogReopenedByItsHandlerKeepsItsFocusAndHandsTheCardBackOnClose()
+    {
+        StartMenu(u => { u.Level(1).Stars = 1; u.Coins = 2500; });
+        menu.OnClickStart();
+        RunUntil(() => Existing("SelectLevel/Window/LevelList")?.transform.childCount > 1);
+        ChooseCard(1);
+        UnlockElement dialog = Existing("BuySomething(Clone)").GetComponent<UnlockElement>();
+        dialog.BuySuccessFul = () =>
+        {
+            dialog.gameObject.SetActive(true);
+            dialog.SetInformation(UnlockElementType.Level, new Money(Currency.Coins, 5000));
+        };
+
+        dialog.Buy();
+        Assert.Same(dialog.transform.Find("Window/NotEnoughCoins/ButtonCancel").gameObject, EventSystemSelected());
+        dialog.Cancel();
+        Assert.Same(Card(1).gameObject, EventSystemSelected());
+    }
+
+    [Fact]
+    public void TheStartMenusLevelButtonShowsTheHiddenLevelSelection()
+    {
+        StartMenu();
+        Existing("StartMenu").AddComponent<ShowLevelSelector>().OnClick();
+        Assert.True(Active("SelectLevel"));
+        Assert.False(Active("StartMenu"));
+    }
+
+    [Fact]
     public void SettingsListTheRowsKeepAChangeAndPostOnlyTheMetricAndNotificationValues()
     {
         StartMenu(u => u.NotificationsDisabled = false);
@@ -105,6 +166,14 @@ public class MenuTests : GameFixture
         Assert.False(GameSettings.Instance.AutoScreenQuality);
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.Equal("Fastest", PlayerPrefs.GetString("ScreenQuality"));
+
+        // Back to Auto, then on to the last quality: Auto stores that quality's name, but choosing it is still a change.
+        rows[3].Find("List/PreviousEntry").GetComponent<Button>().onClick.Invoke();
+        Assert.True(GameSettings.Instance.AutoScreenQuality);
+        rows[3].Find("List/PreviousEntry").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Excellent", rows[3].Find("List/SelectedValue").GetComponent<Text>().text);
+        Assert.False(GameSettings.Instance.AutoScreenQuality);
+        Assert.Equal("Fantastic", GameSettings.Instance.ScreenQuality);
 
         rows[6].Find("List/NextEntry").GetComponent<Button>().onClick.Invoke();
         Assert.False(GameSettings.Instance.UseMetricSystem);
@@ -180,7 +249,14 @@ public class MenuTests : GameFixture
         menu.PlayerNameChange();
         RunUntil(() => TextOf("PlayerInfoWindow/Window/PlayerInfo/ChangeErrorMessage") == "PlayerNameAlreadyExists");
 
+        // No answer from the server is no success: the window stays open with the connection error.
         name.text = "Speedy";
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+        menu.PlayerNameChange();
+        RunUntil(() => TextOf("PlayerInfoWindow/Window/PlayerInfo/ChangeErrorMessage") == "CheckInternetConnection");
+        Assert.True(Active("PlayerInfoWindow"));
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+
         countries.value = Countries.GetCountries(true).FindIndex(c => c.Alpha3 == "FRA");
         menu.PlayerNameChange();
         RunUntil(() => GameSettings.Instance.PlayerName == "Speedy");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets;
 using GameServer;
@@ -171,6 +172,39 @@ public class MultiplayerTests : GameFixture
         Existing("GameOver").GetComponent<GameOver>().OnClickReplay();
         RunUntil(RaceStarted);
         Assert.Equal(2, GameObject.Find("Car").transform.Cast<Transform>().Count(t => t.name.EndsWith("Ghost(Clone)") && t.gameObject.activeSelf));
+    }
+
+    [Fact]
+    public void WithoutTheServerTheFriendsTheLevelsAndTheHallOfFameStayUsable()
+    {
+        StartMenu();
+        var exceptions = new List<string>();
+        Action<string, LogType> listener = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        Debug.LogWritten += listener;
+        try
+        {
+            menu.OnClickMultiplayer();
+            menu.OnClickMultiplayerNewGame();
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+            menu.OnClickMultiplayerNewGameFriends();
+            RunUntil(() => !Active("MultiplayerFriendList/LoadingAnimation"));
+
+            menu.OnClickBackInMultiplayerFriendsList();
+            menu.OnClickMultiplayerNewGameRandom();
+            RunUntil(() => MessageBox.IsActive);
+            Assert.Equal("CheckInternetConnection", TextOf("MessageBox(Clone)/Window/Description"));
+            Existing("MessageBox(Clone)").GetComponent<MessageBox>().Button1Clicked();
+
+            menu.OnClickHallOfFame();
+            RunUntil(() => SceneManager.GetActiveScene().name == "Showroom" && Existing("LoadingAnimation") != null && !Active("LoadingAnimation"));
+            Existing("Showroom").GetComponent<EloHighscore>().OnClickPlayer1();
+            Assert.False(MessageBox.IsActive);
+            Assert.Empty(exceptions);
+        }
+        finally
+        {
+            Debug.LogWritten -= listener;
+        }
     }
 
     [Fact]
