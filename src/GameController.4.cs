@@ -402,6 +402,11 @@ public partial class GameController : MonoBehaviour
     IEnumerator SendLeaderboardEntry(Text textOverall, Text textMonth, Text textToday)
     {
         GameStatus.Instance.VerifyChecksum();
+        // A race that the server never registered has no entry to send.
+        if (this.serverGameInstance == null)
+        {
+            yield break;
+        }
         var collectedCoins = GameStatus.Instance.LevelMoney + GameStatus.Instance.LevelBonusPoints;
         WWWForm form = new WWWForm();
         form.AddField("LevelPoints", GameStatus.Instance.TotalPoints);

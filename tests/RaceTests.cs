@@ -68,6 +68,27 @@ public class RaceTests : GameFixture
     }
 
     [Fact]
+    public void LeavingARaceThatTheServerNeverRegisteredSendsNothing()
+    {
+        user = NewUser("Racer");
+        Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
+        GameStatus.Instance.CurrentLevelIndex = 1;
+        GameStatus.Instance.CurrentCarIndex = 0;
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+        LoadScene("Level", () => Active("ConnectionErrorWindow(Clone)"));
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+
+        int exceptions = 0;
+        Action<string, LogType> count = (message, type) => exceptions += type == LogType.Exception ? 1 : 0;
+        Debug.LogWritten += count;
+        Existing("Level").GetComponent<GameController>().GoToMainMenu();
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Debug.LogWritten -= count;
+        Assert.Equal(0, exceptions);
+        Assert.Empty(server.State.Scores);
+    }
+
+    [Fact]
     public void GasDrivesAndUsesFuelNitroAndMethaneBoostAndPauseAndMainMenuWork()
     {
         StartRace();
