@@ -100,6 +100,7 @@ public class RaceTests : GameFixture
         Assert.Equal(GameStatus.Instance.MaxDistance + " m", TextOf("Distance"));
         Assert.True(GameStatus.Instance.CurrentFuel < fullTank);
         Assert.NotEqual(Quaternion.Euler(0, 0, 135), Existing("SpeedometerNeedle").transform.localRotation);
+        Assert.Equal(GameStatus.Instance.CarParameter.Grip, Existing("WheelHubRearRight").GetComponent<WheelCollider>().forwardFriction.stiffness);
 
         GameStatus.Instance.CurrentNitro = 1;
         PlayerLoopRunner.HoldKey(KeyCode.N);
