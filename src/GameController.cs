@@ -949,8 +949,11 @@ public partial class GameController : MonoBehaviour
 
         if (GameStatus.Instance.IsMultiplayerGame)
         {
-            // Turn off the gameobjects which we are not using
-            GameObject.Find("StarCanvas").SetActive(false);
+            // Turn off the gameobjects which we are not using; a bonus level has hidden the star canvas already.
+            if (!GameStatus.Instance.IsBonusLevel)
+            {
+                GameObject.Find("StarCanvas").SetActive(false);
+            }
             GameObject.Find("HighscorePanel").SetActive(false);
         }
         

@@ -154,6 +154,22 @@ public class MultiplayerTests : GameFixture
     }
 
     [Fact]
+    public void AnOpenGameOnTheBonusLevelStartsTheRace()
+    {
+        StartMenu();
+        server.State.MultiplayerGames.Add(new MultiplayerGame { Player1Id = rival.Id, Player2Id = user.Id, LevelIndex = 99, Player1CarIndex = 14, Player1Points = 100, Player1Data = RecordedRun() });
+        Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
+        GameSettings.Instance.HelpShown.Add(ShowHelpType.BonusLevel);
+
+        menu.OnClickMultiplayer();
+        menu.OnClickMultiplayerRevengeStart();
+        Existing("OpenGamesList").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        RunUntil(RaceStarted);
+        Assert.False(Active("StarCanvas"));
+        Assert.False(Active("HighscorePanel"));
+    }
+
+    [Fact]
     public void ACompletedGameIsListedWithItsWinnerAndReplaysBothRuns()
     {
         StartMenu();
