@@ -501,9 +501,10 @@ public partial class GameController : MonoBehaviour
         {
         }
 
-        // If the response did not parse, this reads whatever StartMultiPlayerGamePlayer1Result
-        // held before.
-        if (GameStatus.Instance.StartMultiPlayerGamePlayer1Result.Result == -2 ||
+        // A failed request leaves no result (the main menu clears it before a new game), and so
+        // does a response that did not parse: the box then asks to check the connection.
+        if (GameStatus.Instance.StartMultiPlayerGamePlayer1Result == null ||
+            GameStatus.Instance.StartMultiPlayerGamePlayer1Result.Result == -2 ||
             GameStatus.Instance.StartMultiPlayerGamePlayer1Result.Result == 1)
         {
             //PopupGameAlreadyStarted
@@ -515,7 +516,7 @@ public partial class GameController : MonoBehaviour
             newMessageBox.GetComponent<MessageBox>()
                          .Show(
                                LanguageManager.Instance.GetTextValue("Error"),
-                               gameAlreadyStarted,
+                               GameStatus.Instance.StartMultiPlayerGamePlayer1Result == null ? LanguageManager.Instance.GetTextValue("CheckInternetConnection") : gameAlreadyStarted,
                                MessageBoxButtons.OK
                               );
 
@@ -556,8 +557,9 @@ public partial class GameController : MonoBehaviour
         {
         }
 
-        // data stays null if the response did not parse, so this line then throws.
-        if (data.Result == -2)
+        // data stays null if the request failed or the response did not parse: the box then asks
+        // to check the connection.
+        if (data == null || data.Result == -2)
         {
             //PopupGameAlreadyStarted
 
@@ -566,7 +568,7 @@ public partial class GameController : MonoBehaviour
             string gameAlreadyStarted = LanguageManager.Instance.GetTextValue("GameAlreadyStarted");
 
             newMessageBox.GetComponent<MessageBox>().Show(LanguageManager.Instance.GetTextValue("Error"),
-                                                          gameAlreadyStarted, MessageBoxButtons.OK);
+                                                          data == null ? LanguageManager.Instance.GetTextValue("CheckInternetConnection") : gameAlreadyStarted, MessageBoxButtons.OK);
 
             newMessageBox.GetComponent<MessageBox>().Button1 = () => { this.GoToMainMenu(); };
 
@@ -616,6 +618,17 @@ public partial class GameController : MonoBehaviour
         }
         catch
         {
+        }
+
+        // A failed request or a response that did not parse leaves no game to replay.
+        if (this.multiPlayerGameResult == null)
+        {
+            GameObject newMessageBox = Instantiate<GameObject>(Resources.Load<GameObject>("MessageBox"));
+            newMessageBox.GetComponent<MessageBox>().Show(LanguageManager.Instance.GetTextValue("Error"),
+                                                          LanguageManager.Instance.GetTextValue("CheckInternetConnection"), MessageBoxButtons.OK);
+            newMessageBox.GetComponent<MessageBox>().Button1 = () => { this.GoToMainMenu(); };
+            this.startGameError = true;
+            yield break;
         }
 
         string player1Data = this.multiPlayerGameResult.Player1Data;

@@ -170,6 +170,30 @@ public class MultiplayerTests : GameFixture
     }
 
     [Fact]
+    public void ARaceThatCannotReachTheServerToStartSaysSoAndGoesBackToTheMainMenu()
+    {
+        StartMenu();
+        Action[] starts =
+        {
+            () => GameStatus.Instance.MultiplayerOpponentId = rival.Id,                                         // a new game
+            () => GameStatus.Instance.MultiPlayerGame = new MultiPlayerListEntry { GameId = "1", LevelIndex = 1 }, // a revenge
+            () => GameStatus.Instance.MultiPlayerGameReplayGameId = "1",                                       // a replay
+        };
+        foreach (Action start in starts)
+        {
+            start();
+            GameStatus.Instance.IsMultiplayerGame = true;
+            GameStatus.Instance.CurrentLevelIndex = 1;
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+            LoadScene("Level", () => Existing("MessageBox(Clone)") != null);
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+            Assert.Equal("CheckInternetConnection", TextOf("MessageBox(Clone)/Window/Description"));
+            Existing("MessageBox(Clone)").GetComponent<MessageBox>().Button1Clicked();
+            RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Active("StartMenu"));
+        }
+    }
+
+    [Fact]
     public void ACompletedGameIsListedWithItsWinnerAndReplaysBothRuns()
     {
         StartMenu();
