@@ -478,12 +478,13 @@ public class GameOver : MonoBehaviour {
             yield return result;
 
             try {
-                multiPlayerGameResult = JsonUtility.FromJson<MultiPlayerGameResult>(result.text);
+                multiPlayerGameResult = JsonUtility.FromJson<MultiPlayerGameResult>(result.text) ?? multiPlayerGameResult;
             } catch { }
+            result.Dispose();
 
-            // A failed parse keeps the previous result object. On the very first poll, that result
-            // would still be null.
-            if (multiPlayerGameResult.Result == 0)
+            // A failed request or parse keeps the previous result object. Before the first answer
+            // there is none, and the next poll asks again.
+            if (multiPlayerGameResult != null && multiPlayerGameResult.Result == 0)
             {
                 if (car1Spawned == false)
                 {
@@ -497,7 +498,7 @@ public class GameOver : MonoBehaviour {
                 }
             }
 
-            if (multiPlayerGameResult.Result == 1)
+            if (multiPlayerGameResult != null && multiPlayerGameResult.Result == 1)
             {
                 if (car1Spawned == false)
                 {

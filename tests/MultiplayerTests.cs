@@ -214,6 +214,22 @@ public class MultiplayerTests : GameFixture
     }
 
     [Fact]
+    public void TheResultPollAsksAgainAfterAFailedAnswer()
+    {
+        StartMenu();
+        var game = new MultiplayerGame { Player1Id = user.Id, Player2Id = rival.Id, LevelIndex = 1, Player1CarIndex = 1, Player2CarIndex = 14, Player1Points = 50, Player2Points = 70, Completed = true, Player2Started = true };
+        server.State.MultiplayerGames.Add(game);
+        GameStatus.Instance.IsMultiplayerGame = true;
+        GameStatus.Instance.MultiPlayerGameReplayGameId = game.Id;
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+        LoadScene("GameOver", () => true);
+        PlayerLoopRunner.RunFrames(30);
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        RunUntil(() => Active("Buttons"));
+        Assert.Equal("70", Existing("ResultPanel/PanelPlayer2/Panel/Points").GetComponent<TextMeshProUGUI>().text);
+    }
+
+    [Fact]
     public void TheHallOfFameShowsThePodiumAndAChallengeStartsANewGame()
     {
         StartMenu();
