@@ -288,7 +288,7 @@ public partial class GameController : MonoBehaviour
             {
                 if (carMovementWarningVisible)
                 {
-                    carMovementWarning.SetActive(true);
+                    carMovementWarning.SetActive(false);
                 }
                 else
                 {
@@ -301,7 +301,7 @@ public partial class GameController : MonoBehaviour
                 // The countdown shows seconds until lastTimeStanding + checkSeconds + 4. For
                 // example, with 10 s on the ground it shows 4 right after the warning starts, and
                 // game over comes at 13.5 s, while about 0.5 s still shows.
-                carMovementWarning.GetComponentInChildren<Text>().text = ((int)(lastTimeStanding + checkSeconds + 4 - Time.fixedTime)).ToString();
+                carMovementWarning.GetComponentInChildren<Text>(true).text = ((int)(lastTimeStanding + checkSeconds + 4 - Time.fixedTime)).ToString();
             }
             if (Time.fixedTime - lastTimeStanding > checkSeconds + 3.5)
                 GameStatus.Instance.IsGameOver = true;

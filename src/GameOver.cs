@@ -648,6 +648,7 @@ public class GameOver : MonoBehaviour {
         {
             buttonFriend.SetActive(false);
         }
+        deleteFriendWebRequest.Dispose();
     }
 
     private void DoGoToMainMenu()
