@@ -155,6 +155,46 @@ public class MultiplayerTests : GameFixture
     }
 
     [Fact]
+    public void AnOpenGameOnTheBonusLevelStartsTheRace()
+    {
+        StartMenu();
+        server.State.MultiplayerGames.Add(new MultiplayerGame { Player1Id = rival.Id, Player2Id = user.Id, LevelIndex = 99, Player1CarIndex = 14, Player1Points = 100, Player1Data = RecordedRun() });
+        Assert.True(PlayerLoopRunner.RunCoroutine(GameSettings.Instance.LoadUserInfoAsync(), 20f));
+        GameSettings.Instance.HelpShown.Add(ShowHelpType.BonusLevel);
+
+        menu.OnClickMultiplayer();
+        menu.OnClickMultiplayerRevengeStart();
+        Existing("OpenGamesList").transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        RunUntil(RaceStarted);
+        Assert.False(Active("StarCanvas"));
+        Assert.False(Active("HighscorePanel"));
+    }
+
+    [Fact]
+    public void ARaceThatCannotReachTheServerToStartSaysSoAndGoesBackToTheMainMenu()
+    {
+        StartMenu();
+        Action[] starts =
+        {
+            () => GameStatus.Instance.MultiplayerOpponentId = rival.Id,                                         // a new game
+            () => GameStatus.Instance.MultiPlayerGame = new MultiPlayerListEntry { GameId = "1", LevelIndex = 1 }, // a revenge
+            () => GameStatus.Instance.MultiPlayerGameReplayGameId = "1",                                       // a replay
+        };
+        foreach (Action start in starts)
+        {
+            start();
+            GameStatus.Instance.IsMultiplayerGame = true;
+            GameStatus.Instance.CurrentLevelIndex = 1;
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+            LoadScene("Level", () => Existing("MessageBox(Clone)") != null);
+            Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+            Assert.Equal("CheckInternetConnection", TextOf("MessageBox(Clone)/Window/Description"));
+            Existing("MessageBox(Clone)").GetComponent<MessageBox>().Button1Clicked();
+            RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Active("StartMenu"));
+        }
+    }
+
+    [Fact]
     public void ACompletedGameIsListedWithItsWinnerAndReplaysBothRuns()
     {
         StartMenu();
@@ -205,6 +245,22 @@ public class MultiplayerTests : GameFixture
         {
             Debug.LogWritten -= listener;
         }
+    }
+
+    [Fact]
+    public void TheResultPollAsksAgainAfterAFailedAnswer()
+    {
+        StartMenu();
+        var game = new MultiplayerGame { Player1Id = user.Id, Player2Id = rival.Id, LevelIndex = 1, Player1CarIndex = 1, Player2CarIndex = 14, Player1Points = 50, Player2Points = 70, Completed = true, Player2Started = true };
+        server.State.MultiplayerGames.Add(game);
+        GameStatus.Instance.IsMultiplayerGame = true;
+        GameStatus.Instance.MultiPlayerGameReplayGameId = game.Id;
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:9");
+        LoadScene("GameOver", () => true);
+        PlayerLoopRunner.RunFrames(30);
+        Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+        RunUntil(() => Active("Buttons"));
+        Assert.Equal("70", Existing("ResultPanel/PanelPlayer2/Panel/Points").GetComponent<TextMeshProUGUI>().text);
     }
 
     [Fact]
