@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -92,6 +93,23 @@ public abstract class GameFixture : IDisposable
     protected static string TextOf(string path)
     {
         return Existing(path).GetComponents<UnityEngine.UI.Text>().SingleOrDefault()?.text;
+    }
+
+    /// <summary>The exceptions that the game logs while the steps run.</summary>
+    protected static List<string> ExceptionsLoggedBy(Action steps)
+    {
+        var exceptions = new List<string>();
+        Action<string, LogType> listener = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+        Debug.LogWritten += listener;
+        try
+        {
+            steps();
+        }
+        finally
+        {
+            Debug.LogWritten -= listener;
+        }
+        return exceptions;
     }
 
     private static int FreePort()

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Assets;
@@ -92,10 +91,7 @@ public class MenuTests : GameFixture
     public void TheComingSoonCardKeepsTheLastLevelsVideoAndARefreshShowsTheStarsEarnedSince()
     {
         StartMenu(u => { u.Level(1).Stars = 1; u.Coins = 2500; });
-        var exceptions = new List<string>();
-        Action<string, LogType> listener = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-        Debug.LogWritten += listener;
-        try
+        Assert.Empty(ExceptionsLoggedBy(() =>
         {
             menu.OnClickStart();
             RunUntil(() => Existing("SelectLevel/Window/LevelList")?.transform.childCount == Level.AvailableLevels.Length + 1);
@@ -110,12 +106,7 @@ public class MenuTests : GameFixture
             RunUntil(() => !Level.AvailableLevels[1].IsLocked);
             PlayerLoopRunner.RunFrames(2);
             Assert.Equal(1f, Card(0).Find("PanelStars/ImageStar3").GetComponent<Image>().color.a);
-            Assert.Empty(exceptions);
-        }
-        finally
-        {
-            Debug.LogWritten -= listener;
-        }
+        }));
     }
 
     [Fact]

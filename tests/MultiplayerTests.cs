@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets;
 using GameServer;
@@ -218,10 +217,7 @@ public class MultiplayerTests : GameFixture
     public void WithoutTheServerTheFriendsTheLevelsAndTheHallOfFameStayUsable()
     {
         StartMenu();
-        var exceptions = new List<string>();
-        Action<string, LogType> listener = (text, type) => { if (type == LogType.Exception) exceptions.Add(text); };
-        Debug.LogWritten += listener;
-        try
+        Assert.Empty(ExceptionsLoggedBy(() =>
         {
             menu.OnClickMultiplayer();
             menu.OnClickMultiplayerNewGame();
@@ -239,12 +235,7 @@ public class MultiplayerTests : GameFixture
             RunUntil(() => SceneManager.GetActiveScene().name == "Showroom" && Existing("LoadingAnimation") != null && !Active("LoadingAnimation"));
             Existing("Showroom").GetComponent<EloHighscore>().OnClickPlayer1();
             Assert.False(MessageBox.IsActive);
-            Assert.Empty(exceptions);
-        }
-        finally
-        {
-            Debug.LogWritten -= listener;
-        }
+        }));
     }
 
     [Fact]

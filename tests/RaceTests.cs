@@ -78,13 +78,11 @@ public class RaceTests : GameFixture
         LoadScene("Level", () => Active("ConnectionErrorWindow(Clone)"));
         Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
 
-        int exceptions = 0;
-        Action<string, LogType> count = (message, type) => exceptions += type == LogType.Exception ? 1 : 0;
-        Debug.LogWritten += count;
-        Existing("Level").GetComponent<GameController>().GoToMainMenu();
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
-        Debug.LogWritten -= count;
-        Assert.Equal(0, exceptions);
+        Assert.Empty(ExceptionsLoggedBy(() =>
+        {
+            Existing("Level").GetComponent<GameController>().GoToMainMenu();
+            RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        }));
         Assert.Empty(server.State.Scores);
     }
 
