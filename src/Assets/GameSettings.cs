@@ -499,7 +499,6 @@ namespace Assets
                       WWW.EscapeURL(HashCommonFunctions.ComputeHash(Instance.PlayerId, Instance.PlayerGuid)))
                   );
             yield return userInfoData;
-            string data = userInfoData.text;
             UserMinimalInfo userInfo = JsonUtility.FromJson<UserMinimalInfo>(userInfoData.text);
             if (userInfo != null && userInfo.ResultValue == 0)
             {
