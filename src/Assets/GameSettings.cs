@@ -465,9 +465,9 @@ namespace Assets
         internal void SetResolutionAndQuality()
         {
             int qualityIndex = QualitySettings.names.ToList().FindIndex(x => x == ScreenQuality);
-            int qualityIndex2 = AvailableQualitySettings.FindIndex(x => x.Name == ScreenQuality);
+            int availableQualityIndex = AvailableQualitySettings.FindIndex(x => x.Name == ScreenQuality);
 
-            ScreenQualityIndex = qualityIndex2;
+            ScreenQualityIndex = availableQualityIndex;
 
             QualitySettings.SetQualityLevel(qualityIndex);
 
