@@ -80,15 +80,15 @@ namespace Assets
 
             fadeInOutWindow.SetActive(true);
 
-            Image childObject = fadeInOutWindow.transform.Find("Panel").GetComponent<Image>();
+            Image panelImage = fadeInOutWindow.transform.Find("Panel").GetComponent<Image>();
 
-            childObject.color = new Color(0f, 0f, 0f, 1);
+            panelImage.color = new Color(0f, 0f, 0f, 1);
 
             // Real-time waits keep the fade moving while Time.timeScale is zero. That is about
             // twenty steps of at least 0.01 s each.
             for (float alpha = 1; alpha >= 0; alpha -= 0.05f)
             {
-                childObject.color = new Color(0f, 0f, 0f, alpha);
+                panelImage.color = new Color(0f, 0f, 0f, alpha);
                 yield return new WaitForSecondsRealtime(0.01f);
             }
 
@@ -106,19 +106,19 @@ namespace Assets
 
             fadeInOutWindow.SetActive(true);
 
-            Image childObject = fadeInOutWindow.transform.Find("Panel").GetComponent<Image>();
+            Image panelImage = fadeInOutWindow.transform.Find("Panel").GetComponent<Image>();
             fadeInOutWindow.GetComponent<LoadingAnimationManual>().SetActive();
 
-            childObject.color = new Color(0f, 0f, 0f, 0);
+            panelImage.color = new Color(0f, 0f, 0f, 0);
 
             for (float alpha = 0; alpha < 1; alpha += 0.05f)
             {
-                childObject.color = new Color(0f, 0f, 0f, alpha);
+                panelImage.color = new Color(0f, 0f, 0f, alpha);
                 yield return new WaitForSecondsRealtime(0.01f);
             }
 
             // Float steps stop just short of 1, so full opacity is set here.
-            childObject.color = new Color(0f, 0f, 0f, 1);
+            panelImage.color = new Color(0f, 0f, 0f, 1);
         }
 
         public static string GetRelativeDateString(DateTime dateTime)
