@@ -465,9 +465,9 @@ namespace Assets
         internal void SetResolutionAndQuality()
         {
             int qualityIndex = QualitySettings.names.ToList().FindIndex(x => x == ScreenQuality);
-            int qualityIndex2 = AvailableQualitySettings.FindIndex(x => x.Name == ScreenQuality);
+            int availableQualityIndex = AvailableQualitySettings.FindIndex(x => x.Name == ScreenQuality);
 
-            ScreenQualityIndex = qualityIndex2;
+            ScreenQualityIndex = availableQualityIndex;
 
             QualitySettings.SetQualityLevel(qualityIndex);
 
@@ -499,7 +499,6 @@ namespace Assets
                       WWW.EscapeURL(HashCommonFunctions.ComputeHash(Instance.PlayerId, Instance.PlayerGuid)))
                   );
             yield return userInfoData;
-            string data = userInfoData.text;
             UserMinimalInfo userInfo = JsonUtility.FromJson<UserMinimalInfo>(userInfoData.text);
             if (userInfo != null && userInfo.ResultValue == 0)
             {
