@@ -762,16 +762,16 @@ public partial class GameController : MonoBehaviour
         carStartPosition = GetStartPosition();
 
         #region SingleBlock Cube Stuff
-        GameObject go2 = GameObject.Find("StartCube");
+        GameObject startCube = GameObject.Find("StartCube");
         // Only x is moved, so the start cube keeps its height and depth.
-        go2.transform.position = new Vector3(carStartPosition.x, go2.transform.position.y, go2.transform.position.z);
+        startCube.transform.position = new Vector3(carStartPosition.x, startCube.transform.position.y, startCube.transform.position.z);
 
-        GameObject mbls = GameObject.Find("CarSpawnPoint");
-        if(mbls != null)
+        GameObject carSpawnPoint = GameObject.Find("CarSpawnPoint");
+        if(carSpawnPoint != null)
         {
             // With a spawn point the car keeps the point's height. Without one it is raised by 1.
             // In both cases it sits at z = 2 and 5 units ahead on x.
-            Car.transform.position = new Vector3(mbls.transform.position.x + 5, mbls.transform.position.y, 2);
+            Car.transform.position = new Vector3(carSpawnPoint.transform.position.x + 5, carSpawnPoint.transform.position.y, 2);
         }
         else
         {
