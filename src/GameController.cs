@@ -744,7 +744,7 @@ public partial class GameController : MonoBehaviour
                     }
                 }
 
-                GameObject levelObject = Instantiate(planeInstance);
+                Instantiate(planeInstance);
             }
         }
         else
