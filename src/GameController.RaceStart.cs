@@ -409,8 +409,8 @@ public partial class GameController : MonoBehaviour
         }
         else
         {
-            GameObject gameObject = GameObject.Find("MainGameControlsCanvas").transform.Find("LoadingAnimation").gameObject;
-            gameObject.GetComponent<LoadingAnimation>().BeginAnimation();
+            GameObject loadingAnimation = GameObject.Find("MainGameControlsCanvas").transform.Find("LoadingAnimation").gameObject;
+            loadingAnimation.GetComponent<LoadingAnimation>().BeginAnimation();
 
             WWW userInfoData = new WWW(string.Format("https://www.racing-backend.example/xracer25d/api/Game?UserId={0}&Level={1}&HashValue={2}",
                                                      GameSettings.Instance.PlayerId,
@@ -434,7 +434,7 @@ public partial class GameController : MonoBehaviour
             {
             }
 
-            gameObject.GetComponent<LoadingAnimation>().StopAnimation();
+            loadingAnimation.GetComponent<LoadingAnimation>().StopAnimation();
 
             if (this.serverGameInstance == null ||
                 string.IsNullOrEmpty(this.serverGameInstance.GameGuid))
