@@ -426,7 +426,6 @@ public partial class GameController : MonoBehaviour
             // null/GameGuid check below then decides between the error window and the countdown.
             try
             {
-                string instanceJson = userInfoData.text;
                 this.serverGameInstance = JsonUtility.FromJson<StartGame>(userInfoData.text);
                 this.currentPlayerRecord = this.serverGameInstance.MaxPointsSoFar;
             }
@@ -493,7 +492,6 @@ public partial class GameController : MonoBehaviour
 
         try
         {
-            string gameResultJson = result.text;
             GameStatus.Instance.StartMultiPlayerGamePlayer1Result =
                 JsonUtility.FromJson<StartMultiPlayerGamePlayer1Result>(result.text);
         }
