@@ -412,21 +412,21 @@ public partial class GameController : MonoBehaviour
             GameObject loadingAnimation = GameObject.Find("MainGameControlsCanvas").transform.Find("LoadingAnimation").gameObject;
             loadingAnimation.GetComponent<LoadingAnimation>().BeginAnimation();
 
-            WWW userInfoData = new WWW(string.Format("https://www.racing-backend.example/xracer25d/api/Game?UserId={0}&Level={1}&HashValue={2}",
+            WWW startGameRequest = new WWW(string.Format("https://www.racing-backend.example/xracer25d/api/Game?UserId={0}&Level={1}&HashValue={2}",
                                                      GameSettings.Instance.PlayerId,
                                                      GameStatus.Instance.CurrentLevelIndex,
                                                      WWW.EscapeURL(HashCommonFunctions.ComputeHash(
                                                                        GameSettings.Instance.PlayerId,
                                                                        GameStatus.Instance.CurrentLevelIndex))));
 
-            yield return userInfoData;
+            yield return startGameRequest;
 
             
             // A parse failure is swallowed, so serverGameInstance keeps its previous value. The
             // null/GameGuid check below then decides between the error window and the countdown.
             try
             {
-                this.serverGameInstance = JsonUtility.FromJson<StartGame>(userInfoData.text);
+                this.serverGameInstance = JsonUtility.FromJson<StartGame>(startGameRequest.text);
                 this.currentPlayerRecord = this.serverGameInstance.MaxPointsSoFar;
             }
             catch
