@@ -179,8 +179,8 @@ public partial class GameController : MonoBehaviour
                       HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId,
                                                       this.serverGameInstance.GameGuid));
 
-        WWW showAd = new WWW("https://www.racing-backend.example/xracer25d/api/Ad", form);
-        yield return showAd;
+        WWW adRewardRequest = new WWW("https://www.racing-backend.example/xracer25d/api/Ad", form);
+        yield return adRewardRequest;
 
         yield return GameSettings.Instance.UpdateMoneyFromServer();
 
