@@ -774,12 +774,12 @@ public partial class GameController : MonoBehaviour
             }
         }
 
-        // Each wheel is lowered by 0.1 local units; AdjustCar does that for the four named wheels,
+        // Each wheel is lowered by 0.1 local units; LowerWheel does that for the four named wheels,
         // which must exist under "Car" or Find returns null and this throws.
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelRR").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelFR").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelRL").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelFL").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelRR").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelFR").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelRL").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelFL").transform);
 
         ghostCarInstance.Wheels = new List<GameObject>();
         ghostCarInstance.Wheels.Add(ghostCarInstance.Car.transform.Find("Car/WheelRR").gameObject);
@@ -804,7 +804,7 @@ public partial class GameController : MonoBehaviour
         this.ghostCars.Add(ghostCarInstance);
     }
 
-    private void AdjustCar(Transform wheelTransform)
+    private void LowerWheel(Transform wheelTransform)
     {
         Vector3 pos = wheelTransform.localPosition;
         pos = new Vector3(pos.x, pos.y - 0.1f, pos.z);
