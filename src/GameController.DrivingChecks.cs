@@ -743,23 +743,23 @@ public partial class GameController : MonoBehaviour
         }
     }
 
-    private IEnumerator AnimatePositionChanged(Image imageBackgroundToday)
+    private IEnumerator AnimatePositionChanged(Image imageBackground)
     {
         // Fade in
         for (float f = 0f; f <= 1; f += 0.05f)
         {
-            imageBackgroundToday.color = new Color(255, 255, 255, f);
+            imageBackground.color = new Color(255, 255, 255, f);
             yield return new WaitForSeconds(0.01f);
         }
 
         // Fade out
         for (float f = 1f; f >= 0; f -= 0.05f)
         {
-            imageBackgroundToday.color = new Color(255, 255, 255, f);
+            imageBackground.color = new Color(255, 255, 255, f);
             yield return new WaitForSeconds(0.01f);
         }
 
-        imageBackgroundToday.color = new Color(255, 255, 255, 0);
+        imageBackground.color = new Color(255, 255, 255, 0);
     }
 
     /// <summary>
