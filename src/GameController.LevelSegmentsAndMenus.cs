@@ -174,9 +174,9 @@ public partial class GameController : MonoBehaviour
         }
         foreach (var wheelCollider in wheelColliders)
         {
-            var sidewaysFriction = wheelCollider.forwardFriction;
-            sidewaysFriction.stiffness = grip;
-            wheelCollider.forwardFriction = sidewaysFriction;
+            var forwardFriction = wheelCollider.forwardFriction;
+            forwardFriction.stiffness = grip;
+            wheelCollider.forwardFriction = forwardFriction;
         }
     }
 
