@@ -269,7 +269,7 @@ public partial class GameController : MonoBehaviour
         // coroutine is spread over several frames, and without this it would start a second build
         // of the same index.
         levelSegmentCreated[index].Created = true;
-        var newObject = Instantiate(levelGameObject, new Vector3(levelGameObject.transform.position.x + (levelSegmentDimensions * index), levelGameObject.transform.position.y, -24.75737f), Quaternion.identity) as GameObject;
+        var newObject = Instantiate(levelGameObject, new Vector3(levelGameObject.transform.position.x + (levelSegmentDimensions * index), levelGameObject.transform.position.y, -24.75737f), Quaternion.identity);
         newObject.SetActive(true);
         foreach (var terrain in newObject.GetComponentsInChildren<EditableTerrain2D>())
         {
@@ -299,7 +299,7 @@ public partial class GameController : MonoBehaviour
     private void CreateLevelSegmentSyncron(int index)
     {
         levelSegmentCreated[index].Created = true;
-        var newObject = Instantiate(levelGameObject, new Vector3(levelGameObject.transform.position.x + (levelSegmentDimensions * index), levelGameObject.transform.position.y, -24.75737f), Quaternion.identity) as GameObject;
+        var newObject = Instantiate(levelGameObject, new Vector3(levelGameObject.transform.position.x + (levelSegmentDimensions * index), levelGameObject.transform.position.y, -24.75737f), Quaternion.identity);
         OptimizeLevelSegment(newObject);
         newObject.SetActive(true);
         foreach (var terrain in newObject.GetComponentsInChildren<EditableTerrain2D>())
@@ -334,7 +334,7 @@ public partial class GameController : MonoBehaviour
         }
         else
         {
-            newObject = Instantiate(levelTerrainGameObject, position, Quaternion.identity) as GameObject;
+            newObject = Instantiate(levelTerrainGameObject, position, Quaternion.identity);
             newObject.SetActive(true);
         }
 
