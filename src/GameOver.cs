@@ -283,8 +283,8 @@ public class GameOver : MonoBehaviour {
             float footbrake = 0.0f;
             // Both display cars creep forward at low throttle and brake once they are more than 5
             // units from their spawn point.
-            float position = Vector3.Distance(firstCar.transform.position, FirstCarPosition.position);
-            if (position > 5f)
+            float distance = Vector3.Distance(firstCar.transform.position, FirstCarPosition.position);
+            if (distance > 5f)
             {
                 accel = 0.0f;
                 footbrake = 0.001f;
@@ -298,8 +298,8 @@ public class GameOver : MonoBehaviour {
             float steering = 0f;
             float accel = 0.05f;
             float footbrake = 0.0f;
-            float position = Vector3.Distance(secondCar.transform.position, SecondCarPosition.position);
-            if (position > 5f)
+            float distance = Vector3.Distance(secondCar.transform.position, SecondCarPosition.position);
+            if (distance > 5f)
             {
                 accel = 0.0f;
                 footbrake = 0.001f;
