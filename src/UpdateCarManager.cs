@@ -677,13 +677,13 @@ public class UpdateCarManager : MonoBehaviour
 		form.AddField("CarIndex", carIndex + 1);
 		form.AddField("HashValue", HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, carIndex + 1));
 	
-		WWW leaderboardData = new WWW("https://www.game-backend.example/xracer25d/api/UserCar", form);
+		WWW unlockRequest = new WWW("https://www.game-backend.example/xracer25d/api/UserCar", form);
 
-	    yield return leaderboardData;
+	    yield return unlockRequest;
 
 		// The all-cars check below runs even when the server refused. A refusal can still show the
 		// BuyAllCars achievement if every car was already unlocked.
-		if (leaderboardData.text == "0")
+		if (unlockRequest.text == "0")
 		{
 			GameSettings.Instance.MyMoney -= Assets.Car.AvailableCars[carIndex].Price;
 			Assets.Car.AvailableCars[carIndex].IsLocked = false;
@@ -725,13 +725,13 @@ public class UpdateCarManager : MonoBehaviour
         // posted field must also change this call.
         form.AddField("HashValue", HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, carIndex + 1, component));
 
-        WWW leaderboardData = new WWW("https://www.game-backend.example/xracer25d/api/UserCarUpgrade", form);
+        WWW upgradeRequest = new WWW("https://www.game-backend.example/xracer25d/api/UserCarUpgrade", form);
 
-        yield return leaderboardData;
+        yield return upgradeRequest;
 
         // Money is deducted before the level cap is checked. A confirmed purchase at the top level
         // is charged without raising the level.
-        if (leaderboardData.text == "0")
+        if (upgradeRequest.text == "0")
         {
             if (component == 1)
             {
