@@ -535,17 +535,17 @@ public partial class GameController : MonoBehaviour
         // because the distance is truncated before multiplying.
         if (this.onGround && !this.lastOnGround)
         {
-            if (this.CarPosition - this.lastPositionOnGround > 50f)
+            if (this.carPositionX - this.lastPositionOnGround > 50f)
             {
-                AddTextToCar("MEGA JUMP", (int)(this.CarPosition - this.lastPositionOnGround) * 5);
+                AddTextToCar("MEGA JUMP", (int)(this.carPositionX - this.lastPositionOnGround) * 5);
                 showAchievement.Show(AchievementType.MegaLongJump);
-                GameStatus.Instance.SumJumpWidth += (int)(this.CarPosition - this.lastPositionOnGround);
+                GameStatus.Instance.SumJumpWidth += (int)(this.carPositionX - this.lastPositionOnGround);
             }
-            else if (this.CarPosition - this.lastPositionOnGround > 20f)
+            else if (this.carPositionX - this.lastPositionOnGround > 20f)
             {
-                AddTextToCar("LONG JUMP", (int)(this.CarPosition - this.lastPositionOnGround) * 2);
+                AddTextToCar("LONG JUMP", (int)(this.carPositionX - this.lastPositionOnGround) * 2);
                 showAchievement.Show(AchievementType.LongJump);
-                GameStatus.Instance.SumJumpWidth += (int)(this.CarPosition - this.lastPositionOnGround);
+                GameStatus.Instance.SumJumpWidth += (int)(this.carPositionX - this.lastPositionOnGround);
             }
         }
 
@@ -553,7 +553,7 @@ public partial class GameController : MonoBehaviour
         {
             // This is updated on every grounded frame, so a jump is measured from the last frame
             // before takeoff.
-            this.lastPositionOnGround = CarPosition;
+            this.lastPositionOnGround = carPositionX;
         }
         lastOnGround = this.onGround;
     }

@@ -253,7 +253,7 @@ public partial class GameController : MonoBehaviour
     private int numberOfStarsReached;
     private int stageTextDownForLevel;
 
-    private float CarPosition;                                      // The car's x position
+    private float carPositionX;                                     // The car's x position
     private float distance;                                         // The distance driven since the start
     private float lastPositionOnGround;
     private float lastTimeOnGroundYPosition;
@@ -1037,9 +1037,9 @@ public partial class GameController : MonoBehaviour
             MethaneButtonPressed();
         }
 
-        CarPosition = Car.transform.position.x;
+        carPositionX = Car.transform.position.x;
         // The car starts 5 units ahead of the start position.
-        distance = Math.Max(0, CarPosition - carStartPosition.x - 5);
+        distance = Math.Max(0, carPositionX - carStartPosition.x - 5);
         GameStatus.Instance.MaxDistance = Math.Max(GameStatus.Instance.MaxDistance, (int)distance);
         GameStatus.Instance.CurrentSpeed = m_Car != null ? m_Car.CurrentSpeed : CarRigidbody.velocity.magnitude * 3.6f;
         GameStatus.Instance.PlayTimeInSeconds = (int)(DateTime.Now - startTime).TotalSeconds;
