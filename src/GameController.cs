@@ -153,7 +153,7 @@ public partial class GameController : MonoBehaviour
 
     private GameObject gameOverUserSync;                            // Object with text "User Synced"
 
-    private GameObject screenshotInstance;                          // If users wants to take a screeenshot of the game, he can share that with name, date and distance traveled
+    private GameObject screenshotResource;                          // If users wants to take a screeenshot of the game, he can share that with name, date and distance traveled
 
     private GameObject screenshotObject;                            // THe actual object when we can view the screenshot
 
@@ -553,8 +553,8 @@ public partial class GameController : MonoBehaviour
         gameOverObject.SetActive(false);
         #endregion Gameover panel init
 
-        screenshotInstance = Resources.Load<GameObject>("Screenshot");
-        screenshotObject = Instantiate(screenshotInstance);
+        screenshotResource = Resources.Load<GameObject>("Screenshot");
+        screenshotObject = Instantiate(screenshotResource);
         screenshotObject.SetActive(false);
 
         starProgressObject = GameObject.Find("StarProgressFill");
