@@ -69,8 +69,8 @@ public class MoveCamera2 : MonoBehaviour {
 		}
 	}
 
-	public void SetCar(Transform transform)
+	public void SetCar(Transform carTransform)
 	{
-		car = transform;
+		car = carTransform;
 	}
 }
