@@ -153,7 +153,7 @@ public partial class GameController : MonoBehaviour
 
     private GameObject gameOverUserSync;                            // Object with text "User Synced"
 
-    private GameObject screenshotInstance;                          // If users wants to take a screeenshot of the game, he can share that with name, date and distance traveled
+    private GameObject screenshotResource;                          // If users wants to take a screeenshot of the game, he can share that with name, date and distance traveled
 
     private GameObject screenshotObject;                            // THe actual object when we can view the screenshot
 
@@ -253,7 +253,7 @@ public partial class GameController : MonoBehaviour
     private int numberOfStarsReached;
     private int stageTextDownForLevel;
 
-    private float CarPosition;                                      // The car's x position
+    private float carPositionX;                                     // The car's x position
     private float distance;                                         // The distance driven since the start
     private float lastPositionOnGround;
     private float lastTimeOnGroundYPosition;
@@ -553,8 +553,8 @@ public partial class GameController : MonoBehaviour
         gameOverObject.SetActive(false);
         #endregion Gameover panel init
 
-        screenshotInstance = Resources.Load<GameObject>("Screenshot");
-        screenshotObject = Instantiate(screenshotInstance);
+        screenshotResource = Resources.Load<GameObject>("Screenshot");
+        screenshotObject = Instantiate(screenshotResource);
         screenshotObject.SetActive(false);
 
         starProgressObject = GameObject.Find("StarProgressFill");
@@ -744,7 +744,7 @@ public partial class GameController : MonoBehaviour
                     }
                 }
 
-                GameObject levelObject = Instantiate(planeInstance);
+                Instantiate(planeInstance);
             }
         }
         else
@@ -762,16 +762,16 @@ public partial class GameController : MonoBehaviour
         carStartPosition = GetStartPosition();
 
         #region SingleBlock Cube Stuff
-        GameObject go2 = GameObject.Find("StartCube");
+        GameObject startCube = GameObject.Find("StartCube");
         // Only x is moved, so the start cube keeps its height and depth.
-        go2.transform.position = new Vector3(carStartPosition.x, go2.transform.position.y, go2.transform.position.z);
+        startCube.transform.position = new Vector3(carStartPosition.x, startCube.transform.position.y, startCube.transform.position.z);
 
-        GameObject mbls = GameObject.Find("CarSpawnPoint");
-        if(mbls != null)
+        GameObject carSpawnPoint = GameObject.Find("CarSpawnPoint");
+        if(carSpawnPoint != null)
         {
             // With a spawn point the car keeps the point's height. Without one it is raised by 1.
             // In both cases it sits at z = 2 and 5 units ahead on x.
-            Car.transform.position = new Vector3(mbls.transform.position.x + 5, mbls.transform.position.y, 2);
+            Car.transform.position = new Vector3(carSpawnPoint.transform.position.x + 5, carSpawnPoint.transform.position.y, 2);
         }
         else
         {
@@ -1037,9 +1037,9 @@ public partial class GameController : MonoBehaviour
             MethaneButtonPressed();
         }
 
-        CarPosition = Car.transform.position.x;
+        carPositionX = Car.transform.position.x;
         // The car starts 5 units ahead of the start position.
-        distance = Math.Max(0, CarPosition - carStartPosition.x - 5);
+        distance = Math.Max(0, carPositionX - carStartPosition.x - 5);
         GameStatus.Instance.MaxDistance = Math.Max(GameStatus.Instance.MaxDistance, (int)distance);
         GameStatus.Instance.CurrentSpeed = m_Car != null ? m_Car.CurrentSpeed : CarRigidbody.velocity.magnitude * 3.6f;
         GameStatus.Instance.PlayTimeInSeconds = (int)(DateTime.Now - startTime).TotalSeconds;

@@ -179,8 +179,8 @@ public partial class GameController : MonoBehaviour
                       HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId,
                                                       this.serverGameInstance.GameGuid));
 
-        WWW showAd = new WWW("https://www.racing-backend.example/xracer25d/api/Ad", form);
-        yield return showAd;
+        WWW adRewardRequest = new WWW("https://www.racing-backend.example/xracer25d/api/Ad", form);
+        yield return adRewardRequest;
 
         yield return GameSettings.Instance.UpdateMoneyFromServer();
 
@@ -409,32 +409,31 @@ public partial class GameController : MonoBehaviour
         }
         else
         {
-            GameObject gameObject = GameObject.Find("MainGameControlsCanvas").transform.Find("LoadingAnimation").gameObject;
-            gameObject.GetComponent<LoadingAnimation>().BeginAnimation();
+            GameObject loadingAnimation = GameObject.Find("MainGameControlsCanvas").transform.Find("LoadingAnimation").gameObject;
+            loadingAnimation.GetComponent<LoadingAnimation>().BeginAnimation();
 
-            WWW userInfoData = new WWW(string.Format("https://www.racing-backend.example/xracer25d/api/Game?UserId={0}&Level={1}&HashValue={2}",
+            WWW startGameRequest = new WWW(string.Format("https://www.racing-backend.example/xracer25d/api/Game?UserId={0}&Level={1}&HashValue={2}",
                                                      GameSettings.Instance.PlayerId,
                                                      GameStatus.Instance.CurrentLevelIndex,
                                                      WWW.EscapeURL(HashCommonFunctions.ComputeHash(
                                                                        GameSettings.Instance.PlayerId,
                                                                        GameStatus.Instance.CurrentLevelIndex))));
 
-            yield return userInfoData;
+            yield return startGameRequest;
 
             
             // A parse failure is swallowed, so serverGameInstance keeps its previous value. The
             // null/GameGuid check below then decides between the error window and the countdown.
             try
             {
-                string instanceJson = userInfoData.text;
-                this.serverGameInstance = JsonUtility.FromJson<StartGame>(userInfoData.text);
+                this.serverGameInstance = JsonUtility.FromJson<StartGame>(startGameRequest.text);
                 this.currentPlayerRecord = this.serverGameInstance.MaxPointsSoFar;
             }
             catch
             {
             }
 
-            gameObject.GetComponent<LoadingAnimation>().StopAnimation();
+            loadingAnimation.GetComponent<LoadingAnimation>().StopAnimation();
 
             if (this.serverGameInstance == null ||
                 string.IsNullOrEmpty(this.serverGameInstance.GameGuid))
@@ -493,7 +492,6 @@ public partial class GameController : MonoBehaviour
 
         try
         {
-            string gameResultJson = result.text;
             GameStatus.Instance.StartMultiPlayerGamePlayer1Result =
                 JsonUtility.FromJson<StartMultiPlayerGamePlayer1Result>(result.text);
         }
@@ -776,12 +774,12 @@ public partial class GameController : MonoBehaviour
             }
         }
 
-        // Each wheel is lowered by 0.1 local units; AdjustCar does that for the four named wheels,
+        // Each wheel is lowered by 0.1 local units; LowerWheel does that for the four named wheels,
         // which must exist under "Car" or Find returns null and this throws.
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelRR").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelFR").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelRL").transform);
-        this.AdjustCar(ghostCarInstance.Car.transform.Find("Car/WheelFL").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelRR").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelFR").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelRL").transform);
+        this.LowerWheel(ghostCarInstance.Car.transform.Find("Car/WheelFL").transform);
 
         ghostCarInstance.Wheels = new List<GameObject>();
         ghostCarInstance.Wheels.Add(ghostCarInstance.Car.transform.Find("Car/WheelRR").gameObject);
@@ -806,7 +804,7 @@ public partial class GameController : MonoBehaviour
         this.ghostCars.Add(ghostCarInstance);
     }
 
-    private void AdjustCar(Transform wheelTransform)
+    private void LowerWheel(Transform wheelTransform)
     {
         Vector3 pos = wheelTransform.localPosition;
         pos = new Vector3(pos.x, pos.y - 0.1f, pos.z);
