@@ -23,21 +23,21 @@ public class Flash : MonoBehaviour {
 	void Update () {
 			// Grows toward MaxSize while t is below 1. Lerp clamps a negative t-1 to 0, so the
 			// shrink toward half size starts only after that. t steps 0.25 per frame.
-			float alpha_value = Mathf.Lerp (0, MaxSize, Mathf.Min(t,1.0f));
-				alpha_value = Mathf.Lerp (alpha_value, MaxSize/2,Mathf.Min(t-1.0f,1.0f));
+			float size = Mathf.Lerp (0, MaxSize, Mathf.Min(t,1.0f));
+				size = Mathf.Lerp (size, MaxSize/2,Mathf.Min(t-1.0f,1.0f));
 
 			// NowAnm fades the size to zero. With AnimationSpd 0.1 the object is destroyed after
 			// about ten frames.
-			alpha_value = Mathf.Lerp (alpha_value, 0, NowAnm);
+			size = Mathf.Lerp (size, 0, NowAnm);
 			
 			t += 0.25f;;
 
-			Vector3 scl = new Vector3 (alpha_value,alpha_value,alpha_value);
+			Vector3 scl = new Vector3 (size,size,size);
 			this.transform.localScale = scl;
 
 		if (pl!=null)
 		{
-			pl.intensity = alpha_value*0.1f;
+			pl.intensity = size*0.1f;
 		}
 
 			NowAnm += AnimationSpd ;
