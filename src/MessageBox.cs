@@ -97,7 +97,7 @@ public class MessageBox : MonoBehaviour {
 			// Message box already exists
 			return;
 		}
-        GameObject newGameObject = Instantiate(Resources.Load<GameObject>("MessageBox")) as GameObject;
+        GameObject newGameObject = Instantiate(Resources.Load<GameObject>("MessageBox"));
 		newGameObject.GetComponent<MessageBox> ().Show (title, text, messageBoxButtons);
 		IsActive = true;
 		// Both wrappers clear IsActive before running the caller's action, so that action may open
