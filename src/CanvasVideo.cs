@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class CanvasVideo : MonoBehaviour {
 
     public VideoPlayer player;
-    private RenderTexture text;
+    private RenderTexture renderTexture;
     //just re-render if already started to play
     private bool isStarted = false;
     //drag this manually, texture from this will be used for UI
@@ -17,11 +17,11 @@ public class CanvasVideo : MonoBehaviour {
             {
             // Sized once from the first clip seen. A later clip of another size keeps this
             // texture. Depth 0 means no depth buffer.
-            text = new RenderTexture((int)player.clip.width, (int)player.clip.height, 0);
-            player.targetTexture = text;
+            renderTexture = new RenderTexture((int)player.clip.width, (int)player.clip.height, 0);
+            player.targetTexture = renderTexture;
  
             //assign texture everytime on start
-            image.texture = text;
+            image.texture = renderTexture;
             //avoid repeating this
             isStarted = true;
             }
