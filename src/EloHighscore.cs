@@ -155,9 +155,9 @@ public class EloHighscore : MonoBehaviour
             if (hallOfFameList.transform.childCount > 0)
             {
                 button = hallOfFameList.transform.GetChild(0).GetComponentInChildren<Button>();
-                Navigation navButton2Nav2 = GameObject.Find("Player3Button").GetComponentInChildren<Button>().navigation;
-                navButton2Nav2.selectOnDown = button.GetComponentInChildren<Button>();
-                GameObject.Find("Player3Button").GetComponentInChildren<Button>().navigation = navButton2Nav2;
+                Navigation player3Navigation = GameObject.Find("Player3Button").GetComponentInChildren<Button>().navigation;
+                player3Navigation.selectOnDown = button.GetComponentInChildren<Button>();
+                GameObject.Find("Player3Button").GetComponentInChildren<Button>().navigation = player3Navigation;
             }
             // This block only runs when a first row exists, so button is already set.
             if (hallOfFameList.transform.childCount > 1)
