@@ -333,10 +333,9 @@ public class Settings : MonoBehaviour
                 setting.Value = 0;
             }
 
-            var value = setting.Value;
             // Setting the slider value also fires onValueChanged, so ApplySettings runs again
             // through OnValueChanged.
-            setting.GameObject.GetComponentInChildren<Slider>().value = value;
+            setting.GameObject.GetComponentInChildren<Slider>().value = setting.Value;
         }
         else
         {
@@ -372,8 +371,7 @@ public class Settings : MonoBehaviour
                 setting.Value = 1;
             }
 
-            var value = setting.Value;
-            setting.GameObject.GetComponentInChildren<Slider>().value = value;
+            setting.GameObject.GetComponentInChildren<Slider>().value = setting.Value;
         }
         else
         {
