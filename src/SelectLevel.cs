@@ -421,7 +421,7 @@ public class SelectLevel : MonoBehaviour
             }
             else
             {
-                child.transform.localScale = new Vector3(1, 1, 1);
+                child.transform.localScale = new Vector3(largeScale, largeScale, largeScale);
                 backgroundShine.SetActive(true);
                 child.GetComponent<Button>().enabled = true;
                 FadeInRawImage(child.transform.Find("Video").GetComponent<RawImage>());
@@ -561,7 +561,7 @@ public class SelectLevel : MonoBehaviour
 
                 if (i == this.currentSelectedLevel)
                 {
-                    childEaseUI.StartScale = new Vector2(1, 1);
+                    childEaseUI.StartScale = new Vector2(largeScale, largeScale);
                     childEaseUI.FinalScale = new Vector2(smallScale, smallScale);
                     childEaseUI.ScaleIn();
                     backgroundShine.SetActive(false);
@@ -575,7 +575,7 @@ public class SelectLevel : MonoBehaviour
                     this.FadeInRawImage(child.transform.Find("Video").GetComponent<RawImage>());
                     child.transform.Find("Video").GetComponent<VideoPlayer>().Play();
                     childEaseUI.StartScale = new Vector2(smallScale, smallScale);
-                    childEaseUI.FinalScale = new Vector2(1, 1);
+                    childEaseUI.FinalScale = new Vector2(largeScale, largeScale);
                     childEaseUI.ScaleIn();
 
                     // The "Coming soon" card has no level and gets no shine.
@@ -665,7 +665,7 @@ public class SelectLevel : MonoBehaviour
 
                 if (i == this.currentSelectedLevel)
                 {
-                    childEaseUI.StartScale = new Vector2(1, 1);
+                    childEaseUI.StartScale = new Vector2(largeScale, largeScale);
                     childEaseUI.FinalScale = new Vector2(smallScale, smallScale);
                     childEaseUI.ScaleIn();
                     backgroundShine.SetActive(false);
@@ -679,7 +679,7 @@ public class SelectLevel : MonoBehaviour
                     this.FadeInRawImage(child.transform.Find("Video").GetComponent<RawImage>());
                     child.transform.Find("Video").GetComponent<VideoPlayer>().Play();
                     childEaseUI.StartScale = new Vector2(smallScale, smallScale);
-                    childEaseUI.FinalScale = new Vector2(1, 1);
+                    childEaseUI.FinalScale = new Vector2(largeScale, largeScale);
                     childEaseUI.ScaleIn();
 
                     if (i < this.availableLevelIndexList.Length &&
