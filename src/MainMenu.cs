@@ -217,7 +217,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
     {
         yield return Notifications.RegisterNotificationChannel();
 
-        WWW multiplayerGamesData = new WWW(string.Format("https://www.quanorel.example/xracer25d/api/MultiplayerGames?playerId={0}&appVersion={1}&hashValue={2}", GameSettings.Instance.PlayerId, 5, WWW.EscapeURL(HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, 5))));
+        WWW multiplayerGamesData = new WWW(string.Format("https://www.quanorel.example/xracer25d/api/MultiplayerGames?playerId={0}&appVersion={1}&hashValue={2}", GameSettings.Instance.PlayerId, GameSettings.AppVersion, WWW.EscapeURL(HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, GameSettings.AppVersion))));
 
         yield return multiplayerGamesData;
 
