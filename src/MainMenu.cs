@@ -1176,9 +1176,6 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         foreach (MultiPlayerGamesCompletedEntry multiplayerGame in completedGames.GamesCompletedList)
         {
-            //We need local variable here so it is accessible
-            MultiPlayerGamesCompletedEntry tmp = multiplayerGame;
-            
             var gameListItemInstance = Instantiate(gameListItem, multiplayerCompletedGameList.transform, false);
             
             gameListItemInstance.transform.Find("ImageLevel").GetComponent<Image>().sprite = LevelImages[multiplayerGame.LevelIndex - 1];
@@ -1214,7 +1211,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
             gameListItemInstance.GetComponent<Button>().onClick.AddListener(() =>
             {
-                StartMultiplayerGameReplay(tmp);
+                StartMultiplayerGameReplay(multiplayerGame);
             });            
         }
 
