@@ -630,10 +630,10 @@ public class MainMenu : MonoBehaviour, IStoreListener
         HideRateButton();
     }
 
-    private void BannerAdError(WSABannerAdType arg1, string arg2)
+    private void BannerAdError(WSABannerAdType adType, string error)
     {
         Debug.Log("_BANNERADERROR_");
-        Debug.Log(arg2);
+        Debug.Log(error);
     }
 
     private void ShowNewsWindow()
