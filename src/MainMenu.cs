@@ -2570,11 +2570,11 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
             form.AddField("HashValue", HashCommonFunctions.ComputeHash(playerName, country));
 
-            WWW leaderboardData = new WWW("https://www.quanorel.example/xracer25d/api/User", form);
+            WWW userData = new WWW("https://www.quanorel.example/xracer25d/api/User", form);
 
-            yield return leaderboardData;
+            yield return userData;
 
-            CreateUserInfo createUserInfo = JsonUtility.FromJson<CreateUserInfo>(leaderboardData.text);
+            CreateUserInfo createUserInfo = JsonUtility.FromJson<CreateUserInfo>(userData.text);
 
             if (createUserInfo.ResultValue == 0)
             {
@@ -2650,12 +2650,12 @@ public class MainMenu : MonoBehaviour, IStoreListener
                 playerName,
                 country));
 
-            WWW leaderboardData = new WWW("https://www.quanorel.example/xracer25d/api/UserName", form);
+            WWW userNameData = new WWW("https://www.quanorel.example/xracer25d/api/UserName", form);
 
-            yield return leaderboardData;
+            yield return userNameData;
 
             int changeUserInfo;
-            if (!int.TryParse(leaderboardData.text, out changeUserInfo))
+            if (!int.TryParse(userNameData.text, out changeUserInfo))
             {
                 changeUserInfo = -99;
             }
