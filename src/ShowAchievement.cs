@@ -80,14 +80,14 @@ public class ShowAchievement : MonoBehaviour {
         form.AddField("CarIndex", GameStatus.Instance.CurrentCarIndex + 1);
         form.AddField("AchievementCode", $"A_{achievement.AchievementType}");
         form.AddField("HashValue", HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, GameStatus.Instance.CurrentCarIndex + 1, $"A_{achievement.AchievementType}"));
-        WWW leaderboardData = new WWW("https://www.racing-scores.example/xracer25d/api/UserAchievements", form);
-        yield return leaderboardData;
+        WWW userAchievementsData = new WWW("https://www.racing-scores.example/xracer25d/api/UserAchievements", form);
+        yield return userAchievementsData;
 
         // The Steam unlock runs once the web request finishes, whatever its result.
         SteamUserStats.SetAchievement(achievement.AchievementType.ToString());
         SteamUserStats.StoreStats();
 
-        var result = leaderboardData.text;
+        var result = userAchievementsData.text;
         GameSettings.Instance.MyMoney += achievement.Money;
 
         // Later popups poll every 0.5 s until the current one has finished.
