@@ -217,7 +217,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
     {
         yield return Notifications.RegisterNotificationChannel();
 
-        WWW multiplayerGamesData = new WWW(string.Format("https://www.quanorel.example/xracer25d/api/MultiplayerGames?playerId={0}&appVersion={1}&hashValue={2}", GameSettings.Instance.PlayerId, 5, WWW.EscapeURL(HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, 5))));
+        WWW multiplayerGamesData = new WWW(string.Format("https://www.quanorel.example/xracer25d/api/MultiplayerGames?playerId={0}&appVersion={1}&hashValue={2}", GameSettings.Instance.PlayerId, GameSettings.AppVersion, WWW.EscapeURL(HashCommonFunctions.ComputeHash(GameSettings.Instance.PlayerId, GameSettings.AppVersion))));
 
         yield return multiplayerGamesData;
 
@@ -630,10 +630,10 @@ public class MainMenu : MonoBehaviour, IStoreListener
         HideRateButton();
     }
 
-    private void BannerAdError(WSABannerAdType arg1, string arg2)
+    private void BannerAdError(WSABannerAdType adType, string error)
     {
         Debug.Log("_BANNERADERROR_");
-        Debug.Log(arg2);
+        Debug.Log(error);
     }
 
     private void ShowNewsWindow()
@@ -1176,9 +1176,6 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
         foreach (MultiPlayerGamesCompletedEntry multiplayerGame in completedGames.GamesCompletedList)
         {
-            //We need local variable here so it is accessible
-            MultiPlayerGamesCompletedEntry tmp = multiplayerGame;
-            
             var gameListItemInstance = Instantiate(gameListItem, multiplayerCompletedGameList.transform, false);
             
             gameListItemInstance.transform.Find("ImageLevel").GetComponent<Image>().sprite = LevelImages[multiplayerGame.LevelIndex - 1];
@@ -1214,7 +1211,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
             gameListItemInstance.GetComponent<Button>().onClick.AddListener(() =>
             {
-                StartMultiplayerGameReplay(tmp);
+                StartMultiplayerGameReplay(multiplayerGame);
             });            
         }
 
@@ -2573,11 +2570,11 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
             form.AddField("HashValue", HashCommonFunctions.ComputeHash(playerName, country));
 
-            WWW leaderboardData = new WWW("https://www.quanorel.example/xracer25d/api/User", form);
+            WWW userData = new WWW("https://www.quanorel.example/xracer25d/api/User", form);
 
-            yield return leaderboardData;
+            yield return userData;
 
-            CreateUserInfo createUserInfo = JsonUtility.FromJson<CreateUserInfo>(leaderboardData.text);
+            CreateUserInfo createUserInfo = JsonUtility.FromJson<CreateUserInfo>(userData.text);
 
             if (createUserInfo.ResultValue == 0)
             {
@@ -2653,12 +2650,12 @@ public class MainMenu : MonoBehaviour, IStoreListener
                 playerName,
                 country));
 
-            WWW leaderboardData = new WWW("https://www.quanorel.example/xracer25d/api/UserName", form);
+            WWW userNameData = new WWW("https://www.quanorel.example/xracer25d/api/UserName", form);
 
-            yield return leaderboardData;
+            yield return userNameData;
 
             int changeUserInfo;
-            if (!int.TryParse(leaderboardData.text, out changeUserInfo))
+            if (!int.TryParse(userNameData.text, out changeUserInfo))
             {
                 changeUserInfo = -99;
             }
