@@ -30,10 +30,10 @@ public class Clone {
         this.offset = offset;
         // Only x is kept from the given position; y comes from the terrain at that x, with offset
         // added.
-        Vector2 n = (Vector2)chunkPool.GetFixedPosition(position.x);
+        Vector2 surfacePoint = chunkPool.GetFixedPosition(position.x);
         // Depth is clamped into 0 to terrain width.
-        float m = Mathf.Clamp(position.z, 0f, terrainData.width);
-        this.gameObject.transform.localPosition = new Vector3(n.x, n.y + offset, m);
+        float depth = Mathf.Clamp(position.z, 0f, terrainData.width);
+        this.gameObject.transform.localPosition = new Vector3(surfacePoint.x, surfacePoint.y + offset, depth);
         this.gameObject.transform.localRotation = rotation;
         this.gameObject.transform.localScale = scale;
         // Reparented after moving, since a new x may belong to another chunk.
