@@ -10,12 +10,12 @@ public class Clone {
     ChunkPool chunkPool;
     public GameObject gameObject;
     public float offset;
-    public Clone(TerrainData terrainData, ChunkPool chunkPool, GameObject gameObject, Vector3 position, Quaternion rotation, float offset) {
+    public Clone(TerrainData terrainData, ChunkPool chunkPool, GameObject prefabToClone, Vector3 position, Quaternion rotation, float offset) {
         this.terrainData = terrainData;
         this.chunkPool = chunkPool;
         // Made at the origin first, then parented so the given position and rotation are local to
         // the chunk pool.
-        this.gameObject = GameObject.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
+        this.gameObject = GameObject.Instantiate(prefabToClone, Vector3.zero, Quaternion.identity);
         this.gameObject.transform.parent = chunkPool.GetTransform();
         this.gameObject.transform.localPosition = position;
         this.gameObject.transform.localRotation = rotation;
