@@ -12,9 +12,9 @@ public class Prefab {
     public GameObject prefabToClone;
     public List<Clone> clones;
 
-    public Prefab(TerrainData terrainData, ChunkPool transform, GameObject prefabToClone) {
+    public Prefab(TerrainData terrainData, ChunkPool chunkPool, GameObject prefabToClone) {
         this.terrainData = terrainData;
-        this.chunkPool = transform;
+        this.chunkPool = chunkPool;
         this.prefabToClone = prefabToClone;
 
         clones = new List<Clone>();
