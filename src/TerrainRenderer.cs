@@ -42,12 +42,12 @@ public class TerrainRenderer {
         }
 
         // Cuando la camara se mueve a la derecha
-        var min = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(0, 0, transform.position.z - camera.transform.position.z)));
+        var viewLeft = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(0, 0, transform.position.z - camera.transform.position.z)));
         
         // Si el chunk minimo es menor que el total de chunks disponibles
         if(this.min <= chunkPool.chunks.Count-1) {
             // Si la posicion en X de la camara es mayor que el punto minimo y maximo del chunk
-            if(min.x > chunkPool.GetChunkEndPoint(this.min).x + offset) {
+            if(viewLeft.x > chunkPool.GetChunkEndPoint(this.min).x + offset) {
                 // Si el chunk actual esta activo
                 if(chunkPool.chunks[this.min].chunkObject.activeSelf) {
                     // min only advances when a chunk was actually switched off. It can reach
@@ -61,7 +61,7 @@ public class TerrainRenderer {
         if(this.min > 0) {
             // When the left view edge comes back within offset of the previous chunk's end, that
             // chunk is re-enabled and the window grows left.
-            if(min.x < chunkPool.GetChunkEndPoint(this.min-1).x + offset) {
+            if(viewLeft.x < chunkPool.GetChunkEndPoint(this.min-1).x + offset) {
                 if(!chunkPool.chunks[this.min-1].chunkObject.activeSelf) {
                     chunkPool.chunks[this.min-1].chunkObject.SetActive(true);
                     this.min--;
@@ -70,12 +70,12 @@ public class TerrainRenderer {
         }
 
         // Cuando la camara se mueve a la izquierda
-        var max = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(1, 0, transform.position.z - camera.transform.position.z)));
+        var viewRight = transform.InverseTransformPoint(camera.ViewportToWorldPoint(new Vector3(1, 0, transform.position.z - camera.transform.position.z)));
         
         // Si el chunk maximo es mayor que 0
         if(this.max >= 0) {
             // Si la posicion en X de la camara es menor que el punto minimo y maximo del chunk
-            if(max.x < chunkPool.GetChunkStartPoint(this.max).x - offset) {
+            if(viewRight.x < chunkPool.GetChunkStartPoint(this.max).x - offset) {
                 // Si el chunk actual esta activo
                 if(chunkPool.chunks[this.max].chunkObject.activeSelf) {
                     // max can drop to -1 once every chunk is off, and the guard above stops
@@ -89,7 +89,7 @@ public class TerrainRenderer {
         if(this.max < chunkPool.chunks.Count-1) {
             // The right edge mirrors the left one, but it compares against chunk start points
             // minus offset.
-            if(max.x > chunkPool.GetChunkStartPoint(this.max+1).x - offset) {
+            if(viewRight.x > chunkPool.GetChunkStartPoint(this.max+1).x - offset) {
                 if(!chunkPool.chunks[this.max+1].chunkObject.activeSelf) {
                     chunkPool.chunks[this.max+1].chunkObject.SetActive(true);
                     this.max++;
