@@ -337,33 +337,31 @@ public class EditableTerrainGenerator : MonoBehaviour
             // they take the fallback bounds in the else branch.
             if ((controlPointIndex - 1 != 0) && (controlPointIndex + 1 != this.spline.controlPoints.Count - 1))
             {
-                // This handle lies right of its anchor: max holds the anchor's x and min is
+                // This handle lies right of its anchor: min holds the anchor's x and max is
                 // reached by the chosen branch.
                 if (controlPointIndex == middleControlPointIndex + 1)
                 {
-                    max = middlePoint.x;
+                    min = middlePoint.x;
                     float diff = this.spline.controlPoints[controlPointIndex - 1].x - this.spline.controlPoints[controlPointIndex - 4].x;
-                    min = ((this.spline.controlPoints[middleControlPointIndex - 1].x <= this.spline.controlPoints[controlPointIndex - 4].x)) ? middlePoint.x + diff : this.spline.controlPoints[middleControlPointIndex + 3].x;
+                    max = ((this.spline.controlPoints[middleControlPointIndex - 1].x <= this.spline.controlPoints[controlPointIndex - 4].x)) ? middlePoint.x + diff : this.spline.controlPoints[middleControlPointIndex + 3].x;
                 }
 
                 if (controlPointIndex == middleControlPointIndex - 1)
                 {
-                    min = middlePoint.x;
+                    max = middlePoint.x;
                     float diff = this.spline.controlPoints[controlPointIndex + 4].x - this.spline.controlPoints[controlPointIndex + 1].x;
-                    max = ((this.spline.controlPoints[middleControlPointIndex + 1].x >= this.spline.controlPoints[controlPointIndex + 4].x)) ? middlePoint.x - diff : this.spline.controlPoints[middleControlPointIndex - 3].x;
+                    min = ((this.spline.controlPoints[middleControlPointIndex + 1].x >= this.spline.controlPoints[controlPointIndex + 4].x)) ? middlePoint.x - diff : this.spline.controlPoints[middleControlPointIndex - 3].x;
                 }
             }
             else
             {
                 // Fallback: one bound is the anchor at or below this index, the other is the
                 // anchor at or after index + 2, both rounded to multiples of 3.
-                max = this.spline.controlPoints[(controlPointIndex / 3) * 3].x;
-                min = this.spline.controlPoints[((controlPointIndex + 1 + 1) / 3) * 3].x;
+                min = this.spline.controlPoints[(controlPointIndex / 3) * 3].x;
+                max = this.spline.controlPoints[((controlPointIndex + 1 + 1) / 3) * 3].x;
             }
 
-            // max and min are passed to Mathf.Clamp in swapped order, so max is the lower bound
-            // and min the upper bound here.
-            pointFixed = new Vector2(Mathf.Clamp(point.x, max, min), point.y);
+            pointFixed = new Vector2(Mathf.Clamp(point.x, min, max), point.y);
         }
         return pointFixed;
     }
