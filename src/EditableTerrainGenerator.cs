@@ -543,9 +543,9 @@ public class EditableTerrainGenerator : MonoBehaviour
         return this.prefabPool.prefabs[prefabIndex].prefabToClone;
     }
 
-    public void SetPrefabToClone(int prefabIndex, GameObject gameObject)
+    public void SetPrefabToClone(int prefabIndex, GameObject prefabToClone)
     {
-        this.prefabPool.prefabs[prefabIndex].prefabToClone = gameObject;
+        this.prefabPool.prefabs[prefabIndex].prefabToClone = prefabToClone;
     }
 
     public int GetPrefabClonesCount(int prefabIndex)

@@ -217,9 +217,9 @@ public class EndlessTerrainGenerator : MonoBehaviour
     {
         return this.prefabPool.prefabs[prefabIndex].prefabToClone;
     }
-    public void SetPrefabToClone(int prefabIndex, GameObject gameObject)
+    public void SetPrefabToClone(int prefabIndex, GameObject prefabToClone)
     {
-        this.prefabPool.prefabs[prefabIndex].prefabToClone = gameObject;
+        this.prefabPool.prefabs[prefabIndex].prefabToClone = prefabToClone;
     }
     // Prefab Clones
     public int GetPrefabClonesCount(int prefabIndex)
