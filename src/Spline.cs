@@ -57,7 +57,7 @@ public class Spline {
     /// </summary>
     public Vector3 GetLeftControlPoint(int controlPointIndex) {
         if(controlPointIndex - 1 >= 0) {
-            Vector2 direction = (Vector2)(controlPoints[controlPointIndex-1] - controlPoints[controlPointIndex]).normalized;
+            Vector2 direction = (controlPoints[controlPointIndex-1] - controlPoints[controlPointIndex]).normalized;
             float distance = Vector3.Distance(controlPoints[controlPointIndex], controlPoints[controlPointIndex-1]);
             return direction * distance;
         }
@@ -67,7 +67,7 @@ public class Spline {
     public Vector3 GetRightControlPoint(int controlPointIndex) {
         if(controlPointIndex + 1 <= controlPoints.Count-1) {
             
-            Vector2 direction = (Vector2)(controlPoints[controlPointIndex+1] - controlPoints[controlPointIndex]).normalized;
+            Vector2 direction = (controlPoints[controlPointIndex+1] - controlPoints[controlPointIndex]).normalized;
             float distance = Vector2.Distance(controlPoints[controlPointIndex], controlPoints[controlPointIndex + 1]);
             return direction * distance;
         }
