@@ -10,12 +10,12 @@ public class Clone {
     ChunkPool chunkPool;
     public GameObject gameObject;
     public float offset;
-    public Clone(TerrainData terrainData, ChunkPool chunkPool, GameObject gameObject, Vector3 position, Quaternion rotation, float offset) {
+    public Clone(TerrainData terrainData, ChunkPool chunkPool, GameObject prefabToClone, Vector3 position, Quaternion rotation, float offset) {
         this.terrainData = terrainData;
         this.chunkPool = chunkPool;
         // Made at the origin first, then parented so the given position and rotation are local to
         // the chunk pool.
-        this.gameObject = GameObject.Instantiate(gameObject, Vector3.zero, Quaternion.identity);
+        this.gameObject = GameObject.Instantiate(prefabToClone, Vector3.zero, Quaternion.identity);
         this.gameObject.transform.parent = chunkPool.GetTransform();
         this.gameObject.transform.localPosition = position;
         this.gameObject.transform.localRotation = rotation;
@@ -30,10 +30,10 @@ public class Clone {
         this.offset = offset;
         // Only x is kept from the given position; y comes from the terrain at that x, with offset
         // added.
-        Vector2 n = (Vector2)chunkPool.GetFixedPosition(position.x);
+        Vector2 surfacePoint = chunkPool.GetFixedPosition(position.x);
         // Depth is clamped into 0 to terrain width.
-        float m = Mathf.Clamp(position.z, 0f, terrainData.width);
-        this.gameObject.transform.localPosition = new Vector3(n.x, n.y + offset, m);
+        float depth = Mathf.Clamp(position.z, 0f, terrainData.width);
+        this.gameObject.transform.localPosition = new Vector3(surfacePoint.x, surfacePoint.y + offset, depth);
         this.gameObject.transform.localRotation = rotation;
         this.gameObject.transform.localScale = scale;
         // Reparented after moving, since a new x may belong to another chunk.
